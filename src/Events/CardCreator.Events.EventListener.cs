@@ -1,0 +1,7 @@
+namespace CardCreator.Events
+{
+    /// <summary>
+    /// Receives events registered for a given event type id.
+    /// </summary>
+    public delegate void EventListener(IEventData eventData);
+}

@@ -1,0 +1,35 @@
+using CardCreator.UI;
+using UnityEngine.EventSystems;
+
+namespace CardCreator.Events
+{
+    /// <summary>
+    /// Raised when the pointer enters a collection panel.
+    /// </summary>
+    public class CollectionPanelPointerEnterEvent : BaseEventData
+    {
+        public static readonly uint EVENT_TYPE = 786547486u;
+
+        public override uint EventType => EVENT_TYPE;
+        public override string Name => "Collection Panel Pointer Event";
+
+        public CollectionPanelController PanelController { get; private set; }
+
+        public PointerEventData PointerEventData { get; private set; }
+
+        public CollectionPanelPointerEnterEvent(CollectionPanelController panelController, PointerEventData pointerEventData)
+        {
+            PanelController = panelController;
+            PointerEventData = pointerEventData;
+        }
+
+        /// <summary>
+        /// The copy shares the same controller and PointerEventData references. Neither object is
+        /// duplicated.
+        /// </summary>
+        protected override BaseEventData CopySpecificData()
+        {
+            return new CollectionPanelPointerEnterEvent(PanelController, PointerEventData);
+        }
+    }
+}

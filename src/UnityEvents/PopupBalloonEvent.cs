@@ -1,0 +1,11 @@
+using UnityEngine.Events;
+using CardCreator.UI;
+
+namespace CardCreator.UnityEvents
+{
+	/// <summary>
+	/// Serializable so the event shows in the Inspector with a PopupBalloon argument.
+	/// </summary>
+	[System.Serializable]
+	public class PopupBalloonEvent : UnityEvent<PopupBalloon> {}
+}
