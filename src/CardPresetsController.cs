@@ -21,9 +21,9 @@ public class CardPresetsController : MonoBehaviour
 
     private void Start()
     {
-        settingsManager = Bridavia.Core.Get<SettingsManager>();
-        formatManager = Bridavia.Core.Get<FormatManager>();
-        historyManager = Bridavia.Core.Get<HistoryManager>();
+        settingsManager = Atto.Core.Get<SettingsManager>();
+        formatManager = Atto.Core.Get<FormatManager>();
+        historyManager = Atto.Core.Get<HistoryManager>();
 
         DefineFormatPresets();
     }

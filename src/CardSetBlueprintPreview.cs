@@ -22,7 +22,7 @@ public class CardSetBlueprintPreview : MonoBehaviour
 
     private void Awake()
     {
-        previewManager = Bridavia.Core.Get<CardPreviewManager>();
+        previewManager = Atto.Core.Get<CardPreviewManager>();
     }
 
     public void Initialize(CardFormat format)
@@ -57,7 +57,7 @@ public class CardSetBlueprintPreview : MonoBehaviour
 
         loadingIndicator.Show();
 
-        RequestCardTask frontTask = previewManager.RequestPreview(this, info, CardSide.Front, Mathf.Max(sizeDelta.x, sizeDelta.y), false, rebuildCache);
+        RSG.IPromise<Texture2D> frontTask = previewManager.RequestPreview(this, info, CardSide.Front, Mathf.Max(sizeDelta.x, sizeDelta.y), false, rebuildCache);
         // The indicator is hidden on both failure and success so it never stays spinning.
         frontTask.Catch((e) =>
         {

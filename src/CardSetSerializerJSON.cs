@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using CardCreator;
 using CardCreator.Models;
-using Bridavia;
+using Atto;
 using Newtonsoft.Json.Linq;
 using System;
 using CardCreator.PDF;

@@ -13,7 +13,7 @@ public class EdgeCutMarksController : MonoBehaviour
 
     private void Awake()
     {
-        formatManager = Bridavia.Core.Get<FormatManager>();
+        formatManager = Atto.Core.Get<FormatManager>();
         canvasGroup = GetComponent<CanvasGroup>();
 
         // Starts hidden; Start then fades the marks in only if the current format bleeds.

@@ -1,7 +1,7 @@
 using UnityEngine;
 using CardCreator;
 using CardCreator.Models;
-using Bridavia;
+using Atto;
 using Newtonsoft.Json.Linq;
 using System;
 using CardCreator.PDF;

@@ -22,7 +22,7 @@ public class LayerEntryContextMenu : Graphic, IPointerClickHandler
     {
         base.Start();
 
-        formatManager = Bridavia.Core.Get<FormatManager>();
+        formatManager = Atto.Core.Get<FormatManager>();
 
         dropdown.onItemSelected.AddListener(OnItemSelected);
 

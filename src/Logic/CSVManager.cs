@@ -77,7 +77,7 @@ namespace CardCreator.Logic {
 			// Clears the reference once the hide animation ends.
 			dialog.callbackHideAnimationOver = () => dialog = null;
 			fileBrowser.OpenFile(I2.Loc.ScriptLocalization.Project.CSVOpenTitle, I2.Loc.ScriptLocalization.Project.CSVOpenFilter, (reason, path) => {
-				if (reason == FileBrowserResponseReason.File) {
+				if (reason == FileBrowserResponseReason.Ok) {
 					try {
 						// FileShare.ReadWrite lets the file open while another program, such as a
 						// spreadsheet editor, still holds it open for writing.

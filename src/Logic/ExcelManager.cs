@@ -7,6 +7,7 @@ using CardCreator.Models;
 using ClosedXML.Excel;
 using I2.Loc;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 namespace CardCreator.Logic
 {
@@ -93,7 +94,7 @@ namespace CardCreator.Logic
                 ScriptLocalization.Project.ExcelOpenFilter,
                 (reason, path) =>
                 {
-                    if (reason == FileBrowserResponseReason.Apply)
+                    if (reason == FileBrowserResponseReason.Ok)
                     {
                         try
                         {

@@ -294,14 +294,14 @@ namespace CardCreator.Logic
             if (dialog != null) {
                 return;
             }
-            FileBrowserResponseReason fileBrowserResultReason = FileBrowserResponseReason.INVALID;
+            FileBrowserResponseReason fileBrowserResultReason = FileBrowserResponseReason.Cancel;
             string fileBrowserResultPath = "";
             dialog = interfaceManager.ShowCircularLoadingDialog("", true);
             // The result is applied only after the hide animation ends, so callbacks run once the
             // dialog is gone.
             dialog.callbackHideAnimationOver = () => {
                 dialog = null;
-                if (fileBrowserResultReason == FileBrowserResponseReason.ACCEPT) {
+                if (fileBrowserResultReason == FileBrowserResponseReason.Ok) {
                     ExportPath = fileBrowserResultPath;
                     onSelectFolder();
                 }
@@ -327,10 +327,10 @@ namespace CardCreator.Logic
             float cardWidth = data.GetCardWidth(pageIndex);
             float cardHeight = data.GetCardHeight(pageIndex);
 
-            // The card count per row and column here omits the bleed argument, unlike DrawTestPage
+            // The card count per row and column here leaves the bleed out (0), unlike DrawTestPage
             // and GetMaxHorizontalCards(page).
-            int hCards = ExportManagerUtils.GetMaxHorizontalCards(printSettings, cardWidth);
-            int vCards = ExportManagerUtils.GetMaxVerticalCards(printSettings, cardHeight);
+            int hCards = ExportManagerUtils.GetMaxHorizontalCards(printSettings, cardWidth, 0);
+            int vCards = ExportManagerUtils.GetMaxVerticalCards(printSettings, cardHeight, 0);
             
             float mmCardWidth = printSettings.CardWidth(cardWidth);
             float mmCardHeight = printSettings.CardHeight(cardHeight);

@@ -1,7 +1,7 @@
 #region Using Statements
 using System;
 using System.Xml;
-using Bridavia;
+using Atto;
 using UnityEngine;
 #endregion
 

@@ -1,6 +1,6 @@
 #region Using Statements
 using System.Xml;
-using Bridavia;
+using Atto;
 using UnityEngine;
 #endregion
 

@@ -320,7 +320,7 @@ namespace CardCreator.Logic
 				for (int i = 0; i < buttons.Count; i++)
 				{
 					//I2 Localization is taken care of by the settings script
-					AppBarController.AddActionButton(buttons[i]);
+					AppBarController.AddActionButton(buttons[i], buttons[i].name);
 				}
 			}
 		}

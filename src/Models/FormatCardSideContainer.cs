@@ -34,7 +34,7 @@ namespace CardCreator.Models {
         private FormatPanel ClonePanel(FormatPanel panel, FormatPanel parent) {
             // Children start empty and are filled below, which lets each child take this panel as
             // its parent.
-            FormatPanel clonedPanel         = new FormatPanel(id: Guid.NewGuid(), parent: parent, panelName: panel.PanelName, sortOrder: panel.SortOrder, enabled: panel.IsEnabled, locked: panel.IsLocked, anchorMin: panel.AnchorMin, anchorMax: panel.AnchorMax, anchorMinRender: panel.AnchorMinRender, anchorMaxRender: panel.AnchorMaxRender, padding: panel.Padding, panelMaterial: panel.PanelMaterial.Clone() as PanelMaterialDefinition, splitMode: panel.SplitMode, textRotation: panel.Rotation, contentFormat: panel.PanelContentFormat.Clone() as IPanelContentFormat, children: new List<FormatPanel>());
+            FormatPanel clonedPanel         = new FormatPanel(id: Guid.NewGuid(), parent: parent, panelName: panel.PanelName, sortOrder: panel.SortOrder, isEnabled: panel.IsEnabled, isLocked: panel.IsLocked, anchorMin: panel.AnchorMin, anchorMax: panel.AnchorMax, anchorMinRender: panel.AnchorMinRender, anchorMaxRender: panel.AnchorMaxRender, padding: panel.Padding, panelMaterial: panel.PanelMaterial.Clone() as PanelMaterialDefinition, splitMode: panel.SplitMode, rotation: panel.Rotation, panelContentFormat: panel.PanelContentFormat.Clone() as IPanelContentFormat, children: new List<FormatPanel>());
             foreach(var child in panel.Children) {
                 //The clone panel already defines the parent as itself, so no need to set it here
                 clonedPanel.Children.Add(ClonePanel(child, clonedPanel));

@@ -3,7 +3,6 @@ using System.IO;
 using System.Xml;
 using Atto;
 using CardCreator.Logic;
-using CardCreator.Logic.Rendering;
 using CardCreator.Models;
 using CardCreator.Utils;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using Atto;
-using Atto.MessagePattern;
 using CardCreator.Events;
 using CardCreator.Logic;
 using CardCreator.Utils;
@@ -87,7 +86,7 @@ namespace CardCreator.UI
                 // Cleared first so a later open request is accepted even if loading below throws.
                 dialog = null;
 
-                if (fileBrowserResultReason == FileBrowserResponseReason.Accepted)
+                if (fileBrowserResultReason == FileBrowserResponseReason.Ok)
                 {
                     // Older projects need an explicit confirmation before upgrade; the upgrade may
                     // change the path, so the ref value is what gets loaded.

@@ -138,7 +138,7 @@ namespace CardCreator.UI
 
             if (panelController != null)
             {
-                panelController.Select();
+                panelController.Select(true);
                 selectedPanel = panelController;
                 newSelectedPanel = panelController;
             }

@@ -4,7 +4,6 @@ using CardCreator.Logic;
 using CardCreator.Models;
 using CardCreator.Services;
 using CardCreator.Utils;
-using CardCreator.View;
 using DG.Tweening;
 using System.Collections.Generic;
 using System.Linq;

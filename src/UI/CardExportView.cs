@@ -4,7 +4,7 @@ using CardCreator.Models;
 using CardCreator.Utils;
 using DG.Tweening;
 using CardCreator.Logic;
-using Bridavia;
+using Atto;
 
 namespace CardCreator.UI
 {

@@ -40,7 +40,7 @@ namespace CardCreator.UI
             for (int i = 0; i < layer.Panels.Count; i++)
             {
                 FormatPanel formatPanel = formatLayer.FindPanel(layer.Panels[i].FormatPanelId);
-                if (formatPanel.IsLeaf && formatPanel.IsEnabled && formatPanel.PanelContentFormat.PanelType != PanelType.Empty)
+                if (formatPanel.IsLeaf && formatPanel.IsEnabled && formatPanel.PanelContentFormat.PanelType != PanelType.None)
                 {
                     AddPanel(layer.Panels[i]);
                 }

@@ -5,11 +5,9 @@ using I2.Loc;
 using CardCreator.Events;
 using CardCreator.Logic;
 using CardCreator.Models;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using MaterialUI;
-using CardCreator.Tools;
 using DG.Tweening;
 
 
@@ -133,7 +131,7 @@ namespace CardCreator.UI
                 historyManager.EnqueueAction(addAction);
             };
 
-            interfaceManager.OpenBlueprintPickerDialog(projectManager.Formats, blueprintPicked: blueprintPickedCallback);
+            interfaceManager.OpenBlueprintPickerDialog(projectManager.Formats, null, onFormatSelect: blueprintPickedCallback);
         }
 
         // ------------------------- Private methods ---------------------------

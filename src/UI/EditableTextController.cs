@@ -226,7 +226,7 @@ namespace CardCreator.UI
             // OnSubmit nor the text update happens.
             if (value.Length == 0)
             {
-                Core.Get<InterfaceManager>().ShowToast(I2.Loc.LocalizationManager.GetTranslation("Common/CantBeEmpty"));
+                Atto.Core.Get<InterfaceManager>().ShowToast(I2.Loc.LocalizationManager.GetTranslation("Common/CantBeEmpty"));
                 CancelEdit();
                 return;
             }

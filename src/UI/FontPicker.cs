@@ -91,7 +91,7 @@ namespace CardCreator.UI
         {
             entries.Clear();
             
-            string[] fontNames = Core.Get<FontManager>().GetSystemFontNames();
+            string[] fontNames = Core.Get<FontManager>().GetSystemFontNames().ToArray();
             foreach (string font in fontNames)
             {
                 FontEntryController entry = Instantiate(entryPrefab, fontsContainer, false);

@@ -7,7 +7,6 @@ using Atto;
 using CardCreator.Logic;
 using CardCreator.Events;
 using CardCreator.Models;
-using CardCreator.Models.Backgrounds;
 using System;
 using CardCreator.UnityEvents;
 using DG.Tweening;

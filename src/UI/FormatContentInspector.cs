@@ -7,7 +7,6 @@ using CardCreator.Models;
 using CardCreator.Events;
 using CardCreator.UnityEvents;
 using DG.Tweening;
-using CardCreator.Logic.Commands;
 
 namespace CardCreator.UI
 {

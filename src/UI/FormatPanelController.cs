@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Atto;
 using CardCreator.Definitions;
-using CardCreator.Events.Listener;
+using CardCreator.Events;
 using CardCreator.Logic;
 using CardCreator.Models;
 using CardCreator.Utils;
@@ -76,9 +76,9 @@ namespace CardCreator.UI
             contentIconContainer.gameObject.SetActive(true);
             contentIconContainer.localScale = Vector3.zero;
 
-            // An Empty type hides the icon, but its container still animates and CurrentPanelType
+            // A None type hides the icon, but its container still animates and CurrentPanelType
             // is still updated.
-            if (panelType == PanelType.Empty)
+            if (panelType == PanelType.None)
             {
                 contentIcon.enabled = false;
             }

@@ -1,6 +1,5 @@
 using CardCreator.Models;
 using CardCreator.Services;
-using CardCreator.View;
 using MaterialUI;
 using UnityEngine;
 using UnityEngine.Events;

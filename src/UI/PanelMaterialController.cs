@@ -58,8 +58,8 @@ namespace CardCreator.UI
                     image.color = panelMaterial.IsTintEditable ? definition.Tint : panelMaterial.Tint;
                     image.type = Image.Type.Sliced;
 
-                    // Bottom materials draw behind their siblings; all others draw in front.
-                    if (panelMaterial.Order == MaterialOrder.Bottom)
+                    // Back materials draw behind their siblings; all others draw in front.
+                    if (panelMaterial.Order == MaterialOrder.Back)
                     {
                         transform.SetAsFirstSibling();
                     }

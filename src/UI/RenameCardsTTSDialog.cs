@@ -104,7 +104,7 @@ namespace CardCreator.UI
 			string defaultPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "/My Games/Tabletop Simulator/Saves/Saved Objects";
 			fileBrowser.OpenFile(ScriptLocalization.Export.TabletopHelperInputPathTitle, "JSON|*.json", defaultPath, (reason, path) =>
 			{
-				if (reason == FileBrowserResponseReason.Accept)
+				if (reason == FileBrowserResponseReason.Ok)
 				{
 					try
 					{

@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using MaterialUI;
 using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 using CardCreator.Utils;
 using CardCreator.Logic;
 using CardCreator.Events;

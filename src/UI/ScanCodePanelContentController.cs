@@ -75,7 +75,7 @@ namespace CardCreator.UI
 			else
 			{
 				qrCode.gameObject.SetActive(true);
-				qrCode.texture = ScanCodeUtils.Encode(data, scanCodeContentFormat.Format, color);
+				qrCode.texture = ScanCodeUtils.Encode(data, scanCodeContentFormat.Format, color, 0);
 				FitImage();
 			}
 

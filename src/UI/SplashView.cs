@@ -199,7 +199,7 @@ namespace CardCreator.UI
 			splashVisible = true;
 			screenManager = Core.Get<ScreenManager>();
 
-			ScreenSettings splashSettings = new ScreenSettings(ScreenType.Custom);
+			ScreenSettings splashSettings = new ScreenSettings(ScreenType.Custom, null, null, null, null, null);
 			// Registers the splash as a custom screen so screen history has an entry to return to.
 			screenManager.AddCustomScreenToHistory(splashSettings);
 

@@ -1,13 +1,7 @@
 using Atto;
 using CardCreator.Events;
 using CardCreator.Logic;
-using CardCreator.Managers;
-using CardCreator.Managers.Math;
-using CardCreator.Managers.Utility;
-using CardCreator.Managers.Utility.Collections;
 using CardCreator.Models;
-using CardCreator.UI.Electricity;
-using CardCreator.UI.Menus;
 using I2.Loc;
 using MaterialUI;
 using UnityEngine;
@@ -98,9 +92,11 @@ namespace CardCreator.UI
 				interfaceManager.OpenModalMessageBoxWindow(
 					title: LocalizationManager.GetTranslation("Splash/UnsavedChangesTitle"),
 					message: LocalizationManager.GetTranslation("Splash/UnsavedChangesBody"),
-					positiveLabel: LocalizationManager.GetTranslation("Common/Discard"),
-					onPositive: () => { historyManager.Undo(commandsRegistered); },
-					negativeLabel: LocalizationManager.GetTranslation("Common/Cancel")
+					icon: null,
+					affirmativeButtonText: LocalizationManager.GetTranslation("Common/Discard"),
+					onAffirmativeButtonClick: () => { historyManager.Undo(commandsRegistered); },
+					dismissiveButtonText: LocalizationManager.GetTranslation("Common/Cancel"),
+					onDismissiveButtonClick: null
 					);
 			}
 			else

@@ -4,7 +4,6 @@ using CardCreator.Utils;
 using DG.Tweening;
 using MaterialUI;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using EventSystem = CardCreator.Events.EventSystem;

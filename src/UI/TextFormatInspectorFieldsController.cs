@@ -1,7 +1,6 @@
 using CardCreator.Definitions;
 using CardCreator.Events;
 using CardCreator.Logic;
-using CardCreator.Logic.Commands;
 using CardCreator.Models;
 using CardCreator.Utils;
 using UnityEngine;

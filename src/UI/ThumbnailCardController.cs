@@ -1,7 +1,6 @@
 using Atto;
 using CardCreator.Helpers;
 using CardCreator.Logic;
-using CardCreator.Managers.Math;
 using CardCreator.Models;
 using RSG;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Atto;
-using CardCreator.Commands;
 using CardCreator.Events;
 using CardCreator.Logic;
 using CardCreator.Models;

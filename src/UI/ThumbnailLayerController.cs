@@ -1,6 +1,5 @@
 using Atto;
 using CardCreator.Logic;
-using CardCreator.Managers.Math;
 using CardCreator.Models;
 using UnityEngine;
 
@@ -41,7 +40,7 @@ namespace CardCreator.UI
 				if (formatPanel.IsLeaf && 
 					formatPanel.IsEnabled && 
 					layer.Panels[j].IsEnabled &&
-					formatPanel.PanelContentFormat.PanelType != PanelType.Undefined)
+					formatPanel.PanelContentFormat.PanelType != PanelType.None)
 					AddPanel(layer.Panels[j]);
 			}
 		}

@@ -7,7 +7,7 @@ using CardCreator.Logic;
 using CardCreator.Models;
 using System;
 using DG.Tweening;
-using Bridavia;
+using Atto;
 
 namespace CardCreator.UI
 {
@@ -230,7 +230,7 @@ namespace CardCreator.UI
 
         public void RefreshBlueprintPreview()
         {
-            blueprintPreview.RefreshPreview();
+            blueprintPreview.RefreshPreview(true);
         }
 
         public void RefreshGrid()

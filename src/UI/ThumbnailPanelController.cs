@@ -2,7 +2,6 @@ using Atto;
 using CardCreator.Events;
 using CardCreator.Helpers;
 using CardCreator.Logic;
-using CardCreator.Managers.Math;
 using CardCreator.Models;
 using DG.Tweening;
 using UnityEngine;

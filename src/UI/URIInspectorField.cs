@@ -80,7 +80,7 @@ namespace CardCreator.UI {
 			});
 			searchButton.buttonObject.onClick.AddListener(() => {
 				fileBrowser.OpenFile(LocalizationManager.GetTranslation("File/SelectImage"), LocalizationManager.GetTranslation("File/ImageFilter"), this.DefaultFolder, (response, path) => {
-					if (response == FileBrowserResponseReason.OpenFile) {
+					if (response == FileBrowserResponseReason.Ok) {
 						// Inside a saved project, the default folder prefix becomes "%PROJECT%"
 						// with slashes normalised to '/'. The replace is plain text and
 						// case-sensitive.

@@ -61,7 +61,7 @@ namespace CardCreator.Utils
             var fileBrowser = Core.Get<FileBrowser>();
             // Re-entry guard. The field is cleared only when the dialog's hide animation finishes.
             if (dialog != null) return;
-            FileBrowserResponseReason fileBrowserResultReason = FileBrowserResponseReason.Canceled;
+            FileBrowserResponseReason fileBrowserResultReason = FileBrowserResponseReason.Cancel;
             string fileBrowserResultPath = "";
 
             // The folder picker's callback only records its result and hides this dialog. The
@@ -70,7 +70,7 @@ namespace CardCreator.Utils
             dialog.callbackHideAnimationOver = () =>
             {
                 dialog = null;
-                if (fileBrowserResultReason == FileBrowserResponseReason.Success)
+                if (fileBrowserResultReason == FileBrowserResponseReason.Ok)
                 {
                     DirectoryInfo selectedFolder = new DirectoryInfo(fileBrowserResultPath);
                     try
