@@ -1,7 +1,8 @@
 // Stand-in for the MaterialUI asset: DialogManager, which makes dialogs. Alerts, prompts and
 // progress dialogs are built in code (a GameObject with a DialogAlert / DialogPrompt /
-// DialogProgress) under one dialog root object; a test finds an open one with
-// Object.FindObjectOfType<DialogAlert>() and presses its buttons. Custom dialogs come from
+// DialogProgress) under one dialog root object, and Show writes their title and body to the
+// log; a test finds an open one with Object.FindObjectOfType<DialogAlert>() and presses its
+// buttons (the hide callbacks then run on the next frame). Custom dialogs come from
 // prefabs under Resources, as in MaterialUI; prefabs are scene data and are not written here,
 // so a missing prefab gives null.
 using System;
