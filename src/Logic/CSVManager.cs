@@ -222,9 +222,9 @@ namespace CardCreator.Logic {
 
 					// Set the amount for the card.
 					int amount = card.Amount;
-					if (amountSet && int.TryParse(rowValues[0], out amount)) {
+					if (amountSet && int.TryParse(rowValues[0], out int parsedAmount)) {
 						// Clamped to 0..99, so "150" becomes 99 and "-3" becomes 0.
-						amount = Math.Min(Math.Max(amount, 0), 99);
+						amount = Math.Min(Math.Max(parsedAmount, 0), 99);
 					}
 					card.Amount = amount;
 

@@ -492,7 +492,7 @@ namespace CardCreator.Logic
                     // second panel is inserted right after the first and copies its values.
                     if (splitEvent.SplittedPanel != splitEvent.FirstPanel)
                     {
-                        var oldPanel = cardCollection.FindPanel(x => x.FormatPanelId == splitEvent.SplittedPanel.Id);
+                        var oldPanel = cardSets[i].CardList[j].FindPanel(x => x.FormatPanelId == splitEvent.SplittedPanel.Id);
                         layer.Panels.RemoveAt(panelIndex);
                         firstPanel = CollectionManagerUtils.CreatePanel(splitEvent.FirstPanel.Id, splitEvent.FirstPanel.PanelContentFormat);
                         CopyPanelValues(oldPanel, firstPanel);
@@ -500,7 +500,7 @@ namespace CardCreator.Logic
                     }
                     else
                     {
-                        firstPanel = cardCollection.FindPanel(x => x.FormatPanelId == splitEvent.SplittedPanel.Id);
+                        firstPanel = cardSets[i].CardList[j].FindPanel(x => x.FormatPanelId == splitEvent.SplittedPanel.Id);
                     }
 
                     secondPanel = CollectionManagerUtils.CreatePanel(splitEvent.SecondPanel.Id, splitEvent.SecondPanel.PanelContentFormat);

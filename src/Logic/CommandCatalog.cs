@@ -379,13 +379,14 @@ namespace CardCreator.Logic
 		public static ICommand SetCollectionPanelEnabled( Guid panelId, bool value )
 		{
 			CollectionManager collectionManager = Core.Get<CollectionManager>( );
+			bool lastIsPanelEnabled = collectionManager.CardCollection.FindPanel( x => x.Id == panelId ).IsEnabled;
 			Action execute = () =>
 			{
 				collectionManager.SetPanelEnabled( panelId, value );
 			};
 			Action undo = () =>
 			{
-				collectionManager.SetPanelEnabled( panelId, !value );
+				collectionManager.SetPanelEnabled( panelId, lastIsPanelEnabled );
 			};
 
 			return new ClosureCommand( execute, undo );
@@ -1169,9 +1170,10 @@ namespace CardCreator.Logic
 		public static ICommand SplitPanel( Guid panelId, SplitMode mode, float splitPoint )
 		{
 			FormatManager formatManager = Core.Get<FormatManager>();
-			// The id is created once, outside execute, so a redo after undo creates the panel
-			// under the same id and later commands that hold it stay valid.
+			// The ids are created once, outside execute, so a redo after undo creates the panels
+			// under the same ids and later commands that hold them stay valid.
 			Guid firstNewPanelId = Guid.NewGuid();
+			Guid secondNewPanelId = Guid.NewGuid();
 			SplitPanelResult splitResult = null;
 
 			// we don't have to recover panels if the mode is the same because
@@ -1184,7 +1186,7 @@ namespace CardCreator.Logic
 
 			Action execute = () =>
 			{
-				splitResult = formatManager.SplitPanel( panelId, mode, splitPoint, firstNewPanelId );
+				splitResult = formatManager.SplitPanel( panelId, mode, splitPoint, firstNewPanelId, secondNewPanelId );
 			};
 			Action undo = () =>
 			{

@@ -6,7 +6,8 @@ namespace CardCreator.Logic
 {
     /// <summary>
     /// Reads CSV rows from a text reader. A quoted field may hold separators and new lines, and a
-    /// doubled quote inside it stands for one quote. Rows end at "\n" or "\r\n".
+    /// doubled quote inside it stands for one quote; a quote inside an unquoted field is kept as
+    /// it is, as the CSV export writes it. Rows end at "\n" or "\r\n".
     /// </summary>
     public class CsvParser
     {
@@ -52,7 +53,7 @@ namespace CardCreator.Logic
                         quoted = false;
                     }
                 }
-                else if (c == quote)
+                else if (c == quote && field.Length == 0)
                 {
                     quoted = true;
                 }

@@ -368,13 +368,13 @@ namespace CardCreator.Logic
                         // Only the first cell is read as the amount; if it cannot be parsed as an
                         // int, the loop stops and the card keeps the amount from before this row,
                         // or 1 for a card just created.
-                        if (!c.TryGetValue(out amount))
+                        if (!c.TryGetValue(out int parsedAmount))
                         {
                             break;
                         }
                         // Amount is clamped to 0..99; e.g. a cell holding 150 gives 99 and -3
                         // gives 0.
-                        amount = Mathf.Min(Mathf.Max(amount, 0), 99);
+                        amount = Mathf.Min(Mathf.Max(parsedAmount, 0), 99);
                         break;
                     }
                 }

@@ -337,7 +337,7 @@ namespace CardCreator.Logic
             float cardSpacing = printSettings.GetCardSpacing();
             
             List<Vector2> cardPositions = GetCardPositions(hCards, vCards, mmCardWidth, mmCardHeight, cardSpacing, 0,
-                paper, rotated, printSettings.PrintType);
+                paper, rotated, printType);
 
             // This reads the manager's ExportCardData, not the data parameter, to find the cards
             // on the page.
@@ -1197,10 +1197,9 @@ namespace CardCreator.Logic
             foreach (KeyValuePair<Vector2, List<ExportManagerCardData>> batch in cardsSizeGroup) {
                 yield return HelperMonoBehaviour.StartCoroutine(ExportTabletopBatch(path, batch.Value, batch.Key, grid, drawBacks, dialog, ExportCardData.ExportOutput.AllCards.Count, currentCardCount, batchCounter));
                 currentCardCount += batch.Value.Count;
-                // The offset for the next size group is counted as ceil(count / (grid.x *
-                // grid.y)), a full grid per sheet. ExportTabletopBatch places only grid.x * grid.y
-                // - 1 cards per sheet, so the two counts can disagree.
-                batchCounter += (int)Mathf.Ceil((float) batch.Value.Count / (grid.x * grid.y));
+                // The next size group's sheets are numbered after this group's, which hold
+                // grid.x * grid.y - 1 cards each, as ExportTabletopBatch places them.
+                batchCounter += (int)Mathf.Ceil((float) batch.Value.Count / (grid.x * grid.y - 1));
             }
         }
         

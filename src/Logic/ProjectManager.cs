@@ -788,7 +788,7 @@ namespace CardCreator.Logic
         {
             // Per-user backup root under the application's persistent data folder. It is separate
             // from each project's own backups folder.
-            return string.Format(@"{0}\backups\", Application.persistentDataPath);
+            return string.Format(@"{0}/backups/", Application.persistentDataPath);
         }
 
         /// <summary>
@@ -826,12 +826,12 @@ namespace CardCreator.Logic
         }
 
         /// <summary>
-        /// Layout: &lt;root&gt;&lt;name&gt;\&lt;guid&gt;\, so backups of same-named projects stay
+        /// Layout: &lt;root&gt;&lt;name&gt;/&lt;guid&gt;/, so backups of same-named projects stay
         /// apart.
         /// </summary>
         private string GetBackupDirectory(string fileName, Guid guid)
         {
-            return string.Format(@"{0}{1}\{2}\", GetBackupsRoot(), fileName, guid.ToString());
+            return string.Format(@"{0}{1}/{2}/", GetBackupsRoot(), fileName, guid.ToString());
         }
 
         private string GetBackupFilePath(string fileName, Guid guid)

@@ -414,7 +414,10 @@ namespace CardCreator.Models {
                 // For example, a panel at 3 gives 3 and 4, and later panels shift by one.
                 result.SplittedPanel.SortOrder  = originalPanel.SortOrder;
                 result.CreatedPanel.SortOrder   = originalPanel.SortOrder + 1;
-                SortedPanels.Insert(result.SplittedPanel.SortOrder, result.SplittedPanel);
+                // A split panel that kept its id is listed already.
+                if(!SortedPanels.Contains(result.SplittedPanel)) {
+                    SortedPanels.Insert(result.SplittedPanel.SortOrder, result.SplittedPanel);
+                }
                 SortedPanels.Insert(result.CreatedPanel.SortOrder, result.CreatedPanel);
                 //Update sort order for all panels after this
                 for(int i = result.CreatedPanel.SortOrder + 1; i < SortedPanels.Count; i++) {

@@ -24,9 +24,9 @@ namespace CardCreator.Services
         {
             Promise promise = new Promise();
 
-            // Paths are normalised to backslash separators before the directory is derived and the
-            // file is written.
-            path = path.Replace('/', '\\');
+            // Paths are normalised to the platform's separator before the directory is derived and
+            // the file is written.
+            path = path.Replace('/', Path.DirectorySeparatorChar);
 
             //Make sure directory exists.
             string directory = Path.GetDirectoryName(path);

@@ -315,16 +315,19 @@ namespace CardCreator.UI {
 
 			if (newPaperFormat != PrintSettings.PaperFormat) {
 				PrintSettings.PaperFormat = newPaperFormat;
+				UpdateCollectionCards();
 				SetDirty();
 			}
 		}
 
 		/// <summary>
-		/// Only animates the sheet; the preview is not marked dirty here.
+		/// Rebuilds the pages for the turned paper and animates the sheet; the preview is not
+		/// marked dirty here.
 		/// </summary>
 		public void SetRotation(bool value) {
 			if (value != PrintSettings.RotatedPaper) {
 				PrintSettings.RotatedPaper = value;
+				UpdateCollectionCards();
 				previewController.RotateSheetTween();
 			}
 		}

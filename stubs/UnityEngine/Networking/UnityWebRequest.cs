@@ -65,7 +65,10 @@ namespace UnityEngine.Networking
             {
                 try
                 {
-                    downloadHandler.m_Data = File.ReadAllBytes(uri.LocalPath);
+                    // Off Windows, file:////tmp/x (an absolute path after "file:///") names the
+                    // path //tmp/x, as the player reads it, not a network share.
+                    string path = uri.IsUnc && Path.DirectorySeparatorChar == '/' ? uri.LocalPath.Replace('\\', '/') : uri.LocalPath;
+                    downloadHandler.m_Data = File.ReadAllBytes(path);
                     responseCode = 200;
                 }
                 catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
