@@ -2,7 +2,6 @@
 // the stand-in: the Player host and the tests call it to run frames, as the Unity player would.
 using System;
 using System.Collections.Generic;
-using System.Threading;
 
 namespace UnityEngine
 {
@@ -85,18 +84,6 @@ namespace UnityEngine
                 s_InEndOfFrame = false;
                 s_InFrame = false;
                 Time.EndFrame(deltaTime);
-            }
-        }
-
-        /// <summary>Runs frames with the real elapsed time, about 60 a second, until Application.Quit ends the loop.</summary>
-        public static void RunUntilQuit()
-        {
-            float frameLength = 1f / 60f;
-            while (!s_HasQuit)
-            {
-                RunFrame(frameLength);
-                Thread.Sleep(16);
-                frameLength = (float)Time.SinceLastFrameEnd;
             }
         }
 

@@ -37,10 +37,5 @@ namespace UnityEngine
             }
             s_LastFrameEndRealtime = now;
         }
-
-        internal static double SinceLastFrameEnd
-        {
-            get { return Realtime - s_LastFrameEndRealtime; }
-        }
     }
 }
