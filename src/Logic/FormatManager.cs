@@ -112,6 +112,8 @@ namespace CardCreator.Logic
 		{
 			CardFormat cardFormat = null;
 			cardFormat = LoadDefaultFormat();
+			cardFormat.Name = name;
+			cardFormat.Description = description;
 			// Fresh ids keep the new format from sharing ids with the default blueprint; a given
 			// id then replaces only the format's own id.
 			cardFormat.AssignNewIds();

@@ -60,9 +60,7 @@ namespace CardCreator.Models
 			}
 
 			var other = prototype as TextPanelContent;
-			// Text is assigned as the same Settable instance, while the other fields below are
-			// copied.
-			Text = other.Text;
+			Text = other.Text.Copy();
 			ImageScaling = other.ImageScaling.Copy();
 			ImageOffset = other.ImageOffset.Copy();
 			Color = other.Color.Copy();

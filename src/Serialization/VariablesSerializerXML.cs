@@ -97,7 +97,8 @@ namespace CardCreator.Serialization
         private static VariableEntry ReadVariable(XmlElement variable)
         {
             VariableType type = VariableType.Text;
-            if (variable.Attributes[Type].Value.ToLower() == "inlinegraphic")
+            string typeName = variable.Attributes[Type].Value.ToLower();
+            if (typeName == "inlinegraphic" || typeName == VariableType.Image.ToString().ToLower())
             {
                 type = VariableType.Image;
             }

@@ -44,8 +44,8 @@ namespace CardCreator.UI {
 
 			imageFormatDropdown.currentlySelected = (int)controller.OutputFormatType;
 			imageHeightInput.inputField.text = controller.OutputImageHeight.ToString();
-			// Example: height 1047 with an 89 mm card gives 1047 / (89 / 25.5) ≈ 300 DPI.
-			float dpmm = controller.GetScaledCardHeight(controller.CurrentPage) / 25.5f;
+			// Example: height 1050 with an 88.9 mm card gives 1050 / (88.9 / 25.4) = 300 DPI.
+			float dpmm = controller.GetScaledCardHeight(controller.CurrentPage) / 25.4f;
 			imageDpiInput.inputField.text = Mathf.RoundToInt(controller.OutputImageHeight / dpmm).ToString();
 			imageFileNameFormatInput.inputField.text = controller.ImageFileNameFormat;
 		}

@@ -225,9 +225,8 @@ namespace CardCreator.UI {
 				return;
 			}
 
-			// Example: a card 89 mm tall gives 89 / 25.5 ≈ 3.49, so 300 DPI becomes floor(1047.06)
-			// = 1047 pixels.
-			float dpmm = GetScaledCardHeight(0) / 25.5f;
+			// Example: a card 88.9 mm tall gives 88.9 / 25.4 = 3.5, so 300 DPI becomes 1050 pixels.
+			float dpmm = GetScaledCardHeight(0) / 25.4f;
 			int resultHeight = Mathf.Clamp(Mathf.FloorToInt(resultDpi * dpmm), MinImageHeight, MaxImageHeight);
 
 			if (resultHeight != PrintSettings.OutputImageHeight) {

@@ -31,7 +31,8 @@ namespace CardCreator.Tests
         }
 
         /// <summary>
-        /// Job 14: a new blueprint is built from DefaultBlueprint.json with fresh ids; duplicate
+        /// Job 14: a new blueprint is built from DefaultBlueprint.json with fresh ids and the name it
+        /// is given; duplicate
         /// with rename (BlueprintPicker's grouped command), rename and removal of an unused copy
         /// survive a save and reopen.
         /// </summary>
@@ -43,6 +44,7 @@ namespace CardCreator.Tests
             CardFormat format = Assert.Single(Project.Formats);
             Assert.Same(format, Format);
             Assert.Equal(set.BlueprintId, format.Id);
+            Assert.Equal(("New blueprint", "Description"), (format.Name, format.Description));
             Assert.Equal(new Vector2(63.5f, 88.9f), new Vector2(format.LayoutSettings.Width, format.LayoutSettings.Height));
             Assert.Single(format.FrontLayers);
             Assert.Single(format.BackLayers);

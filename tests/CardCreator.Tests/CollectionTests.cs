@@ -252,15 +252,19 @@ namespace CardCreator.Tests
             }
             Assert.Equal("Deck|x4 off;x4 off", states.Last());
 
-            for (int i = commands.Length - 1; i >= 0; i--)
+            // Undo, redo, then undo again: a redone step's undo must not share the card's state.
+            for (int pass = 0; pass < 2; pass++)
             {
-                Assert.True(History.Undo());
-                Assert.Equal(states[i], state());
-            }
-            for (int i = 1; i <= commands.Length; i++)
-            {
-                Assert.True(History.Redo());
-                Assert.Equal(states[i], state());
+                for (int i = commands.Length - 1; i >= 0; i--)
+                {
+                    Assert.True(History.Undo());
+                    Assert.Equal(states[i], state());
+                }
+                for (int i = 1; i <= commands.Length; i++)
+                {
+                    Assert.True(History.Redo());
+                    Assert.Equal(states[i], state());
+                }
             }
             Assert.False(History.Redo());
         }

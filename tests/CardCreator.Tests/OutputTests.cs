@@ -214,6 +214,8 @@ namespace CardCreator.Tests
 
             OutputScreenView screen = OutputScreen();
             screen.SetImageFormat((int)FormatType.Png);
+            screen.SetDpi("300"); // 88.9 mm is 3.5 in
+            Assert.Equal(1050, Export.PrintSettings.OutputImageHeight);
             screen.SetImageHeight("5000");
             screen.SetImageQuality(2);
             screen.SetSize((int)PaperFormat.IsoA3);

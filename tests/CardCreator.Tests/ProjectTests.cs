@@ -251,6 +251,7 @@ namespace CardCreator.Tests
 <maskUri/><tint>#FF0000FF</tint></panelContent></panel></panels></layer></backLayers></card></cardList></cardSet></cardSets></collection>",
                 ["data/variables.ccv"] = "<variables compatibilityVersion=\"0\"/>",
                 ["data/codeReplacement.cccr"] = "<codeReplacements compatibilityVersion=\"0\"><codeReplacement><code>hero</code><value>Alice</value></codeReplacement></codeReplacements>",
+                ["data/inlineGraphics.ccig"] = $"<inlineGraphics compatibilityVersion=\"0\"><inlineGraphic id=\"{Guid.NewGuid()}\"><name>coin</name><tint>#FFFFFFFF</tint><offset>(0,0)</offset><scale>(1,1)</scale></inlineGraphic></inlineGraphics>",
             };
             string path = folder + "/Old Game.cc";
             File.WriteAllBytes(folder + "/art.png", new Texture2D(2, 2).EncodeToPNG());
@@ -299,6 +300,7 @@ namespace CardCreator.Tests
             Assert.Equal("#FF0000FF", image.Tint.Value.ToHexadecimal()); // version 3 marks a coloured tint set
             Assert.Equal("Alice", Core.Get<CodeReplacementManager>().GetCustomString("hero"));
             Assert.Contains(Core.Get<VariablesManager>().Variables, v => v.Code == "hero");
+            Assert.NotNull(Core.Get<InlineGraphicsManager>().Get("coin"));
         }
 
         /// <summary>Job 6: the recent list is stored in PlayerPrefs, read back on the next start, newest first, files that went missing dropped.</summary>
