@@ -32,9 +32,8 @@ namespace CardCreator.Tests
 
         /// <summary>
         /// Job 14: a new blueprint is built from DefaultBlueprint.json with fresh ids and the name it
-        /// is given; duplicate
-        /// with rename (BlueprintPicker's grouped command), rename and removal of an unused copy
-        /// survive a save and reopen.
+        /// is given; duplicate with rename (BlueprintPicker's grouped command), rename and removal
+        /// of an unused copy survive a save and reopen.
         /// </summary>
         [Fact]
         public void BlueprintsAreCreatedDuplicatedRenamedAndRemoved()
