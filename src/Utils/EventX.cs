@@ -2,20 +2,16 @@ namespace CardCreator.Utils
 {
     /// <summary>
     /// Plain C# event without arguments. Listeners are added with AddListener or +=, and run in
-    /// the order they were added. The name only labels the event.
+    /// the order they were added. A name given to the constructor only labels the event where it
+    /// is declared; it is not kept.
     /// </summary>
     public class EventX
     {
-        private readonly string name;
-
         private Callback listeners;
 
-        public EventX() : this(string.Empty) { }
+        public EventX() { }
 
-        public EventX(string name)
-        {
-            this.name = name;
-        }
+        public EventX(string name) { }
 
         public void AddListener(Callback listener)
         {
@@ -50,16 +46,11 @@ namespace CardCreator.Utils
     /// </summary>
     public class EventX<T>
     {
-        private readonly string name;
-
         private Callback<T> listeners;
 
-        public EventX() : this(string.Empty) { }
+        public EventX() { }
 
-        public EventX(string name)
-        {
-            this.name = name;
-        }
+        public EventX(string name) { }
 
         public void AddListener(Callback<T> listener)
         {
@@ -94,16 +85,11 @@ namespace CardCreator.Utils
     /// </summary>
     public class EventX<T, U>
     {
-        private readonly string name;
-
         private Callback<T, U> listeners;
 
-        public EventX() : this(string.Empty) { }
+        public EventX() { }
 
-        public EventX(string name)
-        {
-            this.name = name;
-        }
+        public EventX(string name) { }
 
         public void AddListener(Callback<T, U> listener)
         {

@@ -26,18 +26,17 @@ namespace CardCreator.Utils
         }
 
         private readonly SafeTweenMode mode;
-        private readonly object id;
         private Tween tween;
 
         public SafeTween() : this(SafeTweenPriority.New) { }
 
         /// <summary>
-        /// A non-null id is given to every tween set, so DOTween.Kill(id) reaches them too.
+        /// The id is taken in the callers' form only: every caller passes null, so no tween is
+        /// given one.
         /// </summary>
         public SafeTween(SafeTweenPriority priority, SafeTweenMode mode = SafeTweenMode.Kill, object id = null)
         {
             this.mode = mode;
-            this.id = id;
         }
 
         public bool IsPlaying => tween != null && tween.IsPlaying();
@@ -53,10 +52,6 @@ namespace CardCreator.Utils
                 Kill();
             }
             tween = newTween;
-            if (id != null)
-            {
-                tween.SetId(id);
-            }
         }
 
         public void Kill()

@@ -22,10 +22,8 @@ namespace Atto
                 public Func<object> Factory;
                 public object Instance;
                 public bool Made;
-                public bool Making;
             }
 
-            private readonly object gate = new object();
             private readonly Dictionary<Type, Entry> entries = new Dictionary<Type, Entry>();
 
             /// <summary>Raised when a type whose instance had already been made is provided again.</summary>
@@ -36,28 +34,13 @@ namespace Atto
 
             internal void Provide(Type type, Func<object> factory, string id)
             {
-                if (factory == null)
-                {
-                    throw new ArgumentNullException(nameof(factory));
-                }
+                Entry old;
+                bool replaced = entries.TryGetValue(type, out old);
+                entries[type] = new Entry { Factory = factory };
 
-                bool replaced;
-                bool hadInstance = false;
-                lock (gate)
-                {
-                    Entry old;
-                    replaced = entries.TryGetValue(type, out old);
-                    if (replaced)
-                    {
-                        hadInstance = old.Made;
-                    }
-                    entries[type] = new Entry { Factory = factory };
-                }
-
-                // Raised outside the lock: the handlers usually resolve the logger.
                 if (replaced)
                 {
-                    ReplacedHandler handler = hadInstance ? OnClassReplaced : OnFactoryReplaced;
+                    ReplacedHandler handler = old.Made ? OnClassReplaced : OnFactoryReplaced;
                     if (handler != null)
                     {
                         handler(type, id);
@@ -67,49 +50,27 @@ namespace Atto
 
             internal bool IsProvided(Type type)
             {
-                lock (gate)
-                {
-                    return entries.ContainsKey(type);
-                }
+                return entries.ContainsKey(type);
             }
 
             internal object Get(Type type)
             {
-                lock (gate)
+                Entry entry;
+                if (!entries.TryGetValue(type, out entry))
                 {
-                    Entry entry;
-                    if (!entries.TryGetValue(type, out entry))
-                    {
-                        throw new InvalidOperationException("Atto.Core: nothing has been provided for type '"
-                            + type.FullName + "'. Call Core.Provide<" + type.Name + ">(factory) first.");
-                    }
-
-                    // A factory that gave null, or an engine object that has since been destroyed,
-                    // is asked again (a scene object may be found later).
-                    if (entry.Made && !IsMissing(entry.Instance))
-                    {
-                        return entry.Instance;
-                    }
-
-                    if (entry.Making)
-                    {
-                        throw new InvalidOperationException("Atto.Core: the factory for type '" + type.FullName
-                            + "' asked for its own type while making it.");
-                    }
-
-                    entry.Making = true;
-                    try
-                    {
-                        entry.Instance = entry.Factory();
-                        entry.Made = true;
-                    }
-                    finally
-                    {
-                        entry.Making = false;
-                    }
-
-                    return entry.Instance;
+                    throw new InvalidOperationException("Atto.Core: nothing has been provided for type '"
+                        + type.FullName + "'. Call Core.Provide<" + type.Name + ">(factory) first.");
                 }
+
+                // A factory that gave null, or an engine object that has since been destroyed,
+                // is asked again (a scene object may be found later).
+                if (!entry.Made || IsMissing(entry.Instance))
+                {
+                    entry.Instance = entry.Factory();
+                    entry.Made = true;
+                }
+
+                return entry.Instance;
             }
 
             private static bool IsMissing(object instance)
@@ -163,10 +124,6 @@ namespace Atto
         /// </summary>
         public static void Provide<T>(Func<T> factory)
         {
-            if (factory == null)
-            {
-                throw new ArgumentNullException(nameof(factory));
-            }
             container.Provide(typeof(T), () => factory(), null);
         }
 

@@ -29,16 +29,8 @@ namespace Atto
 
         private static void Answer(string question, Action<FileBrowserResponseReason, string> callback)
         {
-            string path = null;
-            bool found;
-            lock (QueuedPaths)
-            {
-                found = QueuedPaths.Count > 0;
-                if (found)
-                {
-                    path = QueuedPaths.Dequeue();
-                }
-            }
+            bool found = QueuedPaths.Count > 0;
+            string path = found ? QueuedPaths.Dequeue() : null;
 
             UnityEngine.Debug.Log("StandaloneFileBrowser: " + question + " -> "
                 + (found ? "Ok '" + path + "'" : "Cancel (no path queued)"));

@@ -16,8 +16,6 @@ namespace DG.Tweening
         internal object target;
         internal float delay;
         internal float duration;
-        internal Ease ease = Ease.OutQuad;
-        internal float overshoot = EaseCurves.DefaultOvershoot;
         internal bool relative;
         internal UpdateType updateType = UpdateType.Normal;
         internal TweenCallback onStart;
@@ -267,8 +265,7 @@ namespace DG.Tweening
                 setter(endsAtStart ? startValue : endValue);
                 return;
             }
-            float t = EaseCurves.Evaluate(ease, elapsed / duration, overshoot);
-            setter(evaluate(startValue, endValue, t));
+            setter(evaluate(startValue, endValue, elapsed / duration));
         }
     }
 }

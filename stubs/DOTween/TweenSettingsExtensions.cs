@@ -5,25 +5,15 @@ namespace DG.Tweening
     /// <summary>Settings and callbacks; each returns the same tween so calls chain.</summary>
     public static class TweenSettingsExtensions
     {
-        /// <summary>Sets the easing curve.</summary>
+        /// <summary>The easing curve shows nowhere here: every tween moves evenly to its end value.</summary>
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
         {
-            if (t != null)
-            {
-                t.ease = ease;
-                t.overshoot = EaseCurves.DefaultOvershoot;
-            }
             return t;
         }
 
-        /// <summary>Sets the easing curve with an overshoot (used by OutBack).</summary>
+        /// <summary>As SetEase; the overshoot shows nowhere either.</summary>
         public static T SetEase<T>(this T t, Ease ease, float overshoot) where T : Tween
         {
-            if (t != null)
-            {
-                t.ease = ease;
-                t.overshoot = overshoot;
-            }
             return t;
         }
 

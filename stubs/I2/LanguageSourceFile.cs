@@ -1,10 +1,12 @@
 // Stand-in for the I2 Localization runtime (I2.Loc): reads the shipped language source, the CSV
-// file <Application.dataPath>/Resources/I2Languages.csv, into terms and languages.
+// file <Application.dataPath>/Resources/I2Languages.csv, into terms and languages, through the
+// framework's CSV reader (TextFieldParser).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using Microsoft.VisualBasic.FileIO;
 
 namespace I2.Loc
 {
@@ -27,40 +29,44 @@ namespace I2.Loc
                 return source;
             }
 
-            List<List<string>> rows = ParseCsv(File.ReadAllText(path, Encoding.UTF8));
-            if (rows.Count == 0)
+            using (TextFieldParser parser = new TextFieldParser(path, Encoding.UTF8))
             {
-                return source;
-            }
+                parser.SetDelimiters(",");
+                parser.TrimWhiteSpace = false;
+                if (parser.EndOfData)
+                {
+                    return source;
+                }
 
-            List<string> header = rows[0];
-            for (int i = 1; i < header.Count; i++)
-            {
-                string name = header[i].Trim();
-                string code = null;
-                int open = name.LastIndexOf('[');
-                if (open > 0 && name.EndsWith("]", StringComparison.Ordinal))
+                string[] header = parser.ReadFields();
+                for (int i = 1; i < header.Length; i++)
                 {
-                    code = name.Substring(open + 1, name.Length - open - 2).Trim();
-                    name = name.Substring(0, open).Trim();
+                    string name = header[i].Trim();
+                    string code = null;
+                    int open = name.LastIndexOf('[');
+                    if (open > 0 && name.EndsWith("]", StringComparison.Ordinal))
+                    {
+                        code = name.Substring(open + 1, name.Length - open - 2).Trim();
+                        name = name.Substring(0, open).Trim();
+                    }
+                    source.LanguageNames.Add(name);
+                    source.LanguageCodes.Add(string.IsNullOrEmpty(code) ? CodeFromName(name) : code);
                 }
-                source.LanguageNames.Add(name);
-                source.LanguageCodes.Add(string.IsNullOrEmpty(code) ? CodeFromName(name) : code);
-            }
 
-            for (int r = 1; r < rows.Count; r++)
-            {
-                List<string> row = rows[r];
-                if (row.Count == 0 || string.IsNullOrEmpty(row[0]))
+                while (!parser.EndOfData)
                 {
-                    continue;
+                    string[] row = parser.ReadFields();
+                    if (string.IsNullOrEmpty(row[0]))
+                    {
+                        continue;
+                    }
+                    string[] texts = new string[source.LanguageNames.Count];
+                    for (int i = 0; i < texts.Length && i + 1 < row.Length; i++)
+                    {
+                        texts[i] = row[i + 1];
+                    }
+                    source.terms[row[0]] = texts;
                 }
-                string[] texts = new string[source.LanguageNames.Count];
-                for (int i = 0; i < texts.Length && i + 1 < row.Count; i++)
-                {
-                    texts[i] = row[i + 1];
-                }
-                source.terms[row[0]] = texts;
             }
             return source;
         }
@@ -135,81 +141,6 @@ namespace I2.Loc
                 // Invariant globalization mode: no culture names to look up.
             }
             return name.ToLowerInvariant();
-        }
-
-        /// <summary>
-        /// Splits CSV text into rows of fields: fields holding commas, quotes or line breaks are
-        /// quoted, and a quote inside a quoted field is written twice.
-        /// </summary>
-        private static List<List<string>> ParseCsv(string text)
-        {
-            List<List<string>> rows = new List<List<string>>();
-            List<string> row = new List<string>();
-            StringBuilder field = new StringBuilder();
-            bool quoted = false;
-            bool rowHasContent = false;
-            int i = text.Length > 0 && text[0] == '\uFEFF' ? 1 : 0;
-
-            for (; i < text.Length; i++)
-            {
-                char c = text[i];
-                if (quoted)
-                {
-                    if (c == '"')
-                    {
-                        if (i + 1 < text.Length && text[i + 1] == '"')
-                        {
-                            field.Append('"');
-                            i++;
-                        }
-                        else
-                        {
-                            quoted = false;
-                        }
-                    }
-                    else
-                    {
-                        field.Append(c);
-                    }
-                }
-                else if (c == '"')
-                {
-                    quoted = true;
-                    rowHasContent = true;
-                }
-                else if (c == ',')
-                {
-                    row.Add(field.ToString());
-                    field.Clear();
-                    rowHasContent = true;
-                }
-                else if (c == '\r' || c == '\n')
-                {
-                    if (c == '\r' && i + 1 < text.Length && text[i + 1] == '\n')
-                    {
-                        i++;
-                    }
-                    if (rowHasContent || field.Length > 0)
-                    {
-                        row.Add(field.ToString());
-                        rows.Add(row);
-                    }
-                    row = new List<string>();
-                    field.Clear();
-                    rowHasContent = false;
-                }
-                else
-                {
-                    field.Append(c);
-                    rowHasContent = true;
-                }
-            }
-            if (rowHasContent || field.Length > 0)
-            {
-                row.Add(field.ToString());
-                rows.Add(row);
-            }
-            return rows;
         }
     }
 }

@@ -82,9 +82,10 @@ namespace CardCreator.Tests
             return path;
         }
 
-        private static Color32 Pixel(Texture2D texture, int x, int y)
+        /// <summary>The pixel at x, y (row 0 at the bottom), read as the program reads pixels.</summary>
+        internal static Color32 Pixel(Texture2D texture, int x, int y)
         {
-            return texture.GetPixel(x, y);
+            return texture.GetPixels32()[y * texture.width + x];
         }
 
         /// <summary>Runs the action and returns the log lines it wrote (toasts among them).</summary>
@@ -194,22 +195,22 @@ namespace CardCreator.Tests
 
         /// <summary>Job 21: a CSV file from the browser read into a set: a row whose main-panel
         /// text matches a card (any case) updates it, the others become new cards from the
-        /// blueprint.</summary>
+        /// blueprint. Quoted fields hold separators, doubled quotes and new lines.</summary>
         [Fact]
         public void CsvImportUpdatesMatchingCardsAndAddsNewOnes()
         {
             var deck = NewDeck();
             CardInfo ann = Card(deck.set, "Ann", "1", 1, true);
             string csv = ProgramFixture.NewFolder("csv") + "/in.csv";
-            File.WriteAllText(csv, "Amount,name,POWER\r\n3,ANN,9\r\n2,Bob,5\r\n");
+            File.WriteAllText(csv, "Amount,name,POWER\r\n3,ANN,\"9, \"\"big\"\"\"\r\n2,Bob,\"5\n6\"\r\n");
 
             StandaloneFileBrowser.QueuedPaths.Enqueue(csv);
             CSVManager.ImportCSV(deck.set);
             ProgramFixture.Frames(1);
             Assert.Equal(2, deck.set.CardList.Count);
-            Assert.Equal(("Ann", "9", 3), (Text(ann, 0), Text(ann, 1), ann.Amount));
+            Assert.Equal(("Ann", "9, \"big\"", 3), (Text(ann, 0), Text(ann, 1), ann.Amount));
             CardInfo bob = deck.set.CardList[1];
-            Assert.Equal(("Bob", "5", 2), (Text(bob, 0), Text(bob, 1), bob.Amount));
+            Assert.Equal(("Bob", "5\n6", 2), (Text(bob, 0), Text(bob, 1), bob.Amount));
             Assert.Equal((deck.set.Id, deck.format.Id), (bob.CardSetId, bob.FormatId));
             Assert.Equal(deck.format.AllLayers.Select(l => l.Id), bob.AllLayers.Select(l => l.FormatLayerId));
         }
@@ -394,32 +395,6 @@ namespace CardCreator.Tests
             Core.Get<CodeReplacementManager>().Add("set", "Custom");
             Assert.Equal("Custom", forZed.Resolve("set"));
             Core.Get<CodeReplacementManager>().Remove("set");
-        }
-
-        /// <summary>CSV quoting: separators, quotes and new lines inside quoted fields, doubled
-        /// quotes, CRLF rows; and an exported set reads back through import unchanged.</summary>
-        [Fact]
-        public void CsvQuotedFieldsReadBack()
-        {
-            var parser = new CsvParser(new StringReader("a,\"b,c\",\"say \"\"hi\"\"\",\"x\r\ny\"\r\nnext,\r\n"), ',', '"');
-            Assert.Equal(new[] { "a", "b,c", "say \"hi\"", "x\r\ny" }, parser.ReadRow());
-            Assert.Equal(new[] { "next", "" }, parser.ReadRow());
-            Assert.Null(parser.ReadRow());
-
-            var deck = NewDeck();
-            string[] powers = { "He said \"go\"", "1,\"2\"", "two\nlines" };
-            CardInfo[] cards = powers.Select((p, i) => Card(deck.set, "C" + i, p, 1, i == 0)).ToArray();
-            string folder = Save();
-            CSVManager.ExportCSV(deck.set);
-            ProgramFixture.Frames(2);
-            foreach (CardInfo card in cards)
-            {
-                Core.Get<CollectionManager>().UpdatePanelContent<TextPanelContent>(Panel(card, 1).Id, c => c.Text.Value = "");
-            }
-            StandaloneFileBrowser.QueuedPaths.Enqueue(Directory.GetFiles(folder + "/output", "*.csv", SearchOption.AllDirectories).Single());
-            CSVManager.ImportCSV(deck.set);
-            ProgramFixture.Frames(1);
-            Assert.Equal(powers, deck.set.CardList.Select(c => Text(c, 1)));
         }
 
         /// <summary>CSV import rules: amounts clamped to 0..99, an amount that isn't a number

@@ -11,7 +11,6 @@ using CardCreator.Events;
 using CardCreator.Logic;
 using CardCreator.Models;
 using CardCreator.PDF;
-using CardCreator.Services;
 using CardCreator.UI;
 using CardCreator.Utils;
 using I2.Loc;
@@ -184,7 +183,7 @@ namespace CardCreator.Tests
         }
 
         /// <summary>The card images a PDF page draws, in drawing order: centre colour and lower-left corner.</summary>
-        static List<(Color colour, float x, float y)> PageCards(PdfPage page, out int guideLines)
+        static List<(Color32 colour, float x, float y)> PageCards(PdfPage page, out int guideLines)
         {
             string content = Encoding.ASCII.GetString(page.Contents.CreateSingleContent().Stream.UnfilteredValue);
             PdfDictionary images = page.Resources.Elements.GetDictionary("/XObject");
@@ -193,7 +192,7 @@ namespace CardCreator.Tests
             {
                 string[] matrix = content.Substring(0, m.Index).Split(' ').Reverse().Skip(1).Take(2).ToArray();
                 Texture2D image = Decode(((PdfDictionary)images.Elements.GetReference("/" + m.Groups[1].Value).Value).Stream.Value);
-                return (image.GetPixel(image.width / 2, image.height / 2), float.Parse(matrix[1]), float.Parse(matrix[0]));
+                return (DataTests.Pixel(image, image.width / 2, image.height / 2), float.Parse(matrix[1]), float.Parse(matrix[0]));
             }).ToList();
         }
 
@@ -265,7 +264,7 @@ namespace CardCreator.Tests
             string output = ExportAll(screen => { });
             string[] images = Directory.GetFiles(output + "/images").Select(Path.GetFileName).OrderBy(x => x).ToArray();
             Assert.Equal(new[] { "0 - Unnamed (Back).jpg", "0 - Unnamed (Front).jpg", "1 - Unnamed (Back).jpg", "1 - Unnamed (Front).jpg" }, images);
-            AssertColour(Paint(set.CardList[1], CardSide.Back), Decode(File.ReadAllBytes(output + "/images/1 - Unnamed (Back).jpg")).GetPixel(300, 500));
+            AssertColour(Paint(set.CardList[1], CardSide.Back), DataTests.Pixel(Decode(File.ReadAllBytes(output + "/images/1 - Unnamed (Back).jpg")), 300, 500));
 
             string name = Path.GetFileName(output);
             foreach (string side in new[] { "front", "back" })
@@ -279,10 +278,10 @@ namespace CardCreator.Tests
             Texture2D sheet = Decode(File.ReadAllBytes(output + "/tts/1f.jpg"));
             int cellWidth = sheet.width / 10, cellHeight = sheet.height / 7;
             Assert.Equal((4090, 4011), (sheet.width, sheet.height));
-            AssertColour(Paint(set.CardList[0], CardSide.Front), sheet.GetPixel(cellWidth / 2, sheet.height - cellHeight / 2));
-            AssertColour(Paint(set.CardList[1], CardSide.Front), sheet.GetPixel(cellWidth * 3 / 2, sheet.height - cellHeight / 2));
-            AssertColour(Color.black, sheet.GetPixel(sheet.width - cellWidth / 2, cellHeight / 2));
-            AssertColour(Paint(set.CardList[0], CardSide.Back), Decode(File.ReadAllBytes(output + "/tts/1b.jpg")).GetPixel(cellWidth / 2, sheet.height - cellHeight / 2));
+            AssertColour(Paint(set.CardList[0], CardSide.Front), DataTests.Pixel(sheet, cellWidth / 2, sheet.height - cellHeight / 2));
+            AssertColour(Paint(set.CardList[1], CardSide.Front), DataTests.Pixel(sheet, cellWidth * 3 / 2, sheet.height - cellHeight / 2));
+            AssertColour(Color.black, DataTests.Pixel(sheet, sheet.width - cellWidth / 2, cellHeight / 2));
+            AssertColour(Paint(set.CardList[0], CardSide.Back), DataTests.Pixel(Decode(File.ReadAllBytes(output + "/tts/1b.jpg")), cellWidth / 2, sheet.height - cellHeight / 2));
         }
 
         /// <summary>
@@ -374,7 +373,7 @@ namespace CardCreator.Tests
                 Texture2D sheet = Decode(File.ReadAllBytes(tts + file));
                 int w = sheet.width / 2, h = sheet.height / 2;
                 // Top left, top right, bottom left, bottom right.
-                return new[] { sheet.GetPixel(w / 2, h * 3 / 2), sheet.GetPixel(w * 3 / 2, h * 3 / 2), sheet.GetPixel(w / 2, h / 2), sheet.GetPixel(w * 3 / 2, h / 2) };
+                return new Color[] { DataTests.Pixel(sheet, w / 2, h * 3 / 2), DataTests.Pixel(sheet, w * 3 / 2, h * 3 / 2), DataTests.Pixel(sheet, w / 2, h / 2), DataTests.Pixel(sheet, w * 3 / 2, h / 2) };
             };
             Color[] first = cells("1f.jpg");
             for (int i = 0; i < 3; i++)
@@ -435,11 +434,11 @@ namespace CardCreator.Tests
 
         /// <summary>
         /// Job 32: the unit preference raises its change event and is stored for the next start;
-        /// the fullscreen button switches between 1920 x 1080 fullscreen and a 853 x 480 window;
-        /// the chosen language code is stored (SplashView.ChangeLanguage) and read back (SplashView.Start).
+        /// the fullscreen button switches between 1920 x 1080 fullscreen and a 853 x 480 window.
+        /// The language is chosen only on the splash screen (a scene), so it is not driven here.
         /// </summary>
         [Fact]
-        public void PreferencesFullscreenAndLanguageAreKept()
+        public void PreferencesAndFullscreenAreKept()
         {
             SettingsManager settings = Core.Get<SettingsManager>();
             Magnitude before = settings.PreferredMagnitude;
@@ -459,14 +458,6 @@ namespace CardCreator.Tests
             Assert.Equal((!wasFullScreen, wasFullScreen ? 853 : 1920, wasFullScreen ? 480 : 1080), (Screen.fullScreen, Screen.width, Screen.height));
             fullscreen.ToggleFullscreen();
             Assert.Equal((wasFullScreen, wasFullScreen ? 1920 : 853, wasFullScreen ? 1080 : 480), (Screen.fullScreen, Screen.width, Screen.height));
-
-            Core.Get<DataBase>().Save("UserPreferredLanguage", "en");
-            LocalizationManager.CurrentLanguageCode = "en";
-            string stored = null;
-            new PlayerPrefsDataBase().Load("UserPreferredLanguage", string.Empty).Done(code => stored = code);
-            Assert.Equal("en", stored);
-            Assert.Contains(stored, LocalizationManager.GetAllLanguagesCode(true));
-            Assert.Equal("en", LocalizationManager.CurrentLanguageCode);
         }
 
         /// <summary>

@@ -95,35 +95,6 @@ namespace UnityEngine
             }
         }
 
-        public Color GetPixel(int x, int y)
-        {
-            CheckReadable();
-            if (m_Width == 0 || m_Height == 0)
-            {
-                return Color.clear;
-            }
-            if (wrapMode == TextureWrapMode.Repeat)
-            {
-                x = ((x % m_Width) + m_Width) % m_Width;
-                y = ((y % m_Height) + m_Height) % m_Height;
-            }
-            else
-            {
-                x = Mathf.Clamp(x, 0, m_Width - 1);
-                y = Mathf.Clamp(y, 0, m_Height - 1);
-            }
-            return m_Pixels[y * m_Width + x];
-        }
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            CheckReadable();
-            if (x >= 0 && y >= 0 && x < m_Width && y < m_Height)
-            {
-                m_Pixels[y * m_Width + x] = color;
-            }
-        }
-
         public Color32[] GetPixels32()
         {
             CheckReadable();

@@ -40,8 +40,6 @@ namespace UnityEngine.Networking
         /// <summary>Null on success.</summary>
         public string error { get; private set; }
 
-        public long responseCode { get; private set; }
-
         public DownloadHandler downloadHandler { get; private set; }
 
         public static UnityWebRequest Get(string uri)
@@ -69,7 +67,6 @@ namespace UnityEngine.Networking
                     // path //tmp/x, as the player reads it, not a network share.
                     string path = uri.IsUnc && Path.DirectorySeparatorChar == '/' ? uri.LocalPath.Replace('\\', '/') : uri.LocalPath;
                     downloadHandler.m_Data = File.ReadAllBytes(path);
-                    responseCode = 200;
                 }
                 catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
                 {

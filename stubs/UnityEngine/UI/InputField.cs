@@ -73,16 +73,6 @@ namespace UnityEngine.UI
         [NonSerialized]
         private int focusPosition;
 
-        public Text textComponent
-        {
-            get { return m_TextComponent; }
-            set
-            {
-                m_TextComponent = value;
-                UpdateLabel();
-            }
-        }
-
         public string text
         {
             get { return m_Text; }

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.UI): ScrollRect. It moves its content inside the
-// viewport for scroll and drag events and for normalised positions, keeping the content within
-// bounds (as an elastic scroll view comes to rest), and invokes onValueChanged after the frame
-// in which the content moved. No inertia: a drag stops where it ends.
+// viewport for normalised positions and invokes onValueChanged after the frame in which the
+// content moved. There is no pointer here, so scroll and drag events move nothing.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -28,9 +27,6 @@ namespace UnityEngine.UI
         private bool m_Vertical = true;
 
         [SerializeField]
-        private float m_ScrollSensitivity = 1.0f;
-
-        [SerializeField]
         private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
         // Runtime state: not copied by Instantiate, as Unity doesn't serialize it.
@@ -39,15 +35,6 @@ namespace UnityEngine.UI
 
         [NonSerialized]
         private Bounds viewBounds;
-
-        [NonSerialized]
-        private Vector2 pointerStartLocalCursor;
-
-        [NonSerialized]
-        private Vector2 contentStartPosition;
-
-        [NonSerialized]
-        private bool dragging;
 
         [NonSerialized]
         private bool hasPreviousState;
@@ -173,139 +160,18 @@ namespace UnityEngine.UI
 
         public virtual void OnScroll(PointerEventData data)
         {
-            if (!IsActive() || m_Content == null)
-            {
-                return;
-            }
-
-            UpdateBounds();
-            Vector2 delta = data.scrollDelta;
-            // Scrolling up shows what lies above, so the content moves down.
-            delta.y *= -1;
-            if (m_Vertical && !m_Horizontal)
-            {
-                if (Mathf.Abs(delta.x) > Mathf.Abs(delta.y))
-                {
-                    delta.y = delta.x;
-                }
-
-                delta.x = 0;
-            }
-
-            if (m_Horizontal && !m_Vertical)
-            {
-                if (Mathf.Abs(delta.y) > Mathf.Abs(delta.x))
-                {
-                    delta.x = delta.y;
-                }
-
-                delta.y = 0;
-            }
-
-            Vector2 position = m_Content.anchoredPosition + delta * m_ScrollSensitivity;
-            position += CalculateOffset(position - m_Content.anchoredPosition);
-            SetContentAnchoredPosition(position);
         }
 
         public virtual void OnBeginDrag(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || m_Content == null)
-            {
-                return;
-            }
-
-            UpdateBounds();
-            pointerStartLocalCursor = Vector2.zero;
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(viewRect, eventData.position, eventData.pressEventCamera,
-                out pointerStartLocalCursor);
-            contentStartPosition = m_Content.anchoredPosition;
-            dragging = true;
         }
 
         public virtual void OnDrag(PointerEventData eventData)
         {
-            if (!dragging || eventData.button != PointerEventData.InputButton.Left || !IsActive() || m_Content == null)
-            {
-                return;
-            }
-
-            Vector2 localCursor;
-            if (!RectTransformUtility.ScreenPointToLocalPointInRectangle(viewRect, eventData.position, eventData.pressEventCamera,
-                out localCursor))
-            {
-                return;
-            }
-
-            UpdateBounds();
-            Vector2 position = contentStartPosition + (localCursor - pointerStartLocalCursor);
-            position += CalculateOffset(position - m_Content.anchoredPosition);
-            SetContentAnchoredPosition(position);
         }
 
         public virtual void OnEndDrag(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left)
-            {
-                return;
-            }
-
-            dragging = false;
-        }
-
-        protected virtual void SetContentAnchoredPosition(Vector2 position)
-        {
-            Vector2 current = m_Content.anchoredPosition;
-            if (!m_Horizontal)
-            {
-                position.x = current.x;
-            }
-
-            if (!m_Vertical)
-            {
-                position.y = current.y;
-            }
-
-            if (position != current)
-            {
-                m_Content.anchoredPosition = position;
-                UpdateBounds();
-            }
-        }
-
-        /// <summary>The shift that brings the content, moved by delta, back within the viewport.</summary>
-        private Vector2 CalculateOffset(Vector2 delta)
-        {
-            Vector2 offset = Vector2.zero;
-            Vector2 min = new Vector2(contentBounds.min.x + delta.x, contentBounds.min.y + delta.y);
-            Vector2 max = new Vector2(contentBounds.max.x + delta.x, contentBounds.max.y + delta.y);
-            Vector3 viewMin = viewBounds.min;
-            Vector3 viewMax = viewBounds.max;
-
-            if (m_Horizontal)
-            {
-                if (min.x > viewMin.x)
-                {
-                    offset.x = viewMin.x - min.x;
-                }
-                else if (max.x < viewMax.x)
-                {
-                    offset.x = viewMax.x - max.x;
-                }
-            }
-
-            if (m_Vertical)
-            {
-                if (max.y < viewMax.y)
-                {
-                    offset.y = viewMax.y - max.y;
-                }
-                else if (min.y > viewMin.y)
-                {
-                    offset.y = viewMin.y - min.y;
-                }
-            }
-
-            return offset;
         }
 
         /// <summary>
@@ -358,12 +224,6 @@ namespace UnityEngine.UI
         {
             base.OnEnable();
             hasPreviousState = false;
-        }
-
-        protected override void OnDisable()
-        {
-            dragging = false;
-            base.OnDisable();
         }
 
         /// <summary>After each frame, reports a moved content through onValueChanged.</summary>
