@@ -39,13 +39,8 @@ public class ButtonToggler : MonoBehaviour
 
     private void TriggerOnValueChanged(bool value)
     {
-        // Only persistent listeners set in the Inspector are called, through SendMessage by method
-        // name; each target must be a MonoBehaviour or the cast throws.
-        for (int i = 0; i < onValueChanged.GetPersistentEventCount(); i++)
-        {
-            MonoBehaviour receiver = (MonoBehaviour)onValueChanged.GetPersistentTarget(i);
-            receiver.SendMessage(onValueChanged.GetPersistentMethodName(i), value);
-        }
+        // Both persistent listeners set in the Inspector and listeners added at runtime are called.
+        onValueChanged.Invoke(value);
     }
 }
 
