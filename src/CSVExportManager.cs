@@ -69,12 +69,14 @@ public class CSVExportManager : MonoBehaviour
                         x.PanelName == fieldName || x.Id.ToString() == fieldName).Id;
                         
                     CardPanel targetPanel=currentCard.FindPanel(x => x.FormatPanelId == formatPanelId);
-                    // A card with no panel for this header skips the column instead of adding an
-                    // empty cell, so later values shift left and no longer line up with their
-                    // headers.
+                    // A card with no panel for this header gets an empty cell, so later values
+                    // keep lining up with their headers.
                     if(targetPanel != null) {
                         string content = targetPanel.PanelContent.SerializeContent();
                         entry.Add(content);
+                    }
+                    else {
+                        entry.Add(string.Empty);
                     }
                 }
                 entriesCollection.AddEntry(entry.ToArray());
