@@ -137,8 +137,7 @@ public class CardSetSerializerJSON : MonoBehaviour
 
 			panelObject[panelBlueprintIdTag] = panel.FormatPanelId;
 
-			// Enabled is written only when false. A missing key falls back to the blueprint's
-			// IsEnabled on load, not to true.
+			// Enabled is written only when false, so a missing key is read back as true.
 			if(!panel.IsEnabled)
 				panelObject[panelEnabledTag] = panel.IsEnabled;
 
@@ -377,11 +376,11 @@ public class CardSetSerializerJSON : MonoBehaviour
 
 				if(panelId != formatPanel.Id) continue;
 
-				bool isEnabled = panelToken.GetValue(panelEnabledTag, formatPanel.IsEnabled);
+				bool isEnabled = panelToken.GetValue(panelEnabledTag, true);
 				// Without a saved padding, the blueprint padding is parsed but marked unset, so
 				// saving again leaves it out.
 				Padding padding = Padding.Parse(panelToken.GetValue(panelPaddingTag, formatPanel.Padding.ToString()));
-				PanelRotationType rotation = panelToken.GetEnum(panelRotationTag, formatPanel.Rotation);
+				PanelRotationType rotation = panelToken.GetEnum(panelRotationTag, PanelRotationType.None);
 
 				// A missing type uses the blueprint's content type. A stored type that differs
 				// from the blueprint is kept as stored.
@@ -405,8 +404,8 @@ public class CardSetSerializerJSON : MonoBehaviour
 				break;
 			}
 
-			// Blueprint panels with no JSON entry get empty content of the blueprint type and no
-			// rotation. Any other type leaves the content null.
+			// Blueprint panels with no JSON entry were saved enabled, with empty content of the
+			// blueprint type and no rotation. Any other type leaves the content null.
 			if(!found)
 			{
 				IPanelContent panelContent = null;
@@ -425,7 +424,7 @@ public class CardSetSerializerJSON : MonoBehaviour
 				CardPanel panel = new CardPanel(
 					Guid.NewGuid(), 
 					formatPanel.Id, 
-					formatPanel.IsEnabled, 
+					true, 
 					GetSettable(formatPanel.Padding, false),
 					PanelRotationType.None, 
 					panelContent
