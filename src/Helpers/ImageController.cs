@@ -49,6 +49,7 @@ namespace CardCreator.Helpers
         /// null or empty url, and always goes through the remove/show path.
         /// </summary>
         string imageUrl = null;
+        int refreshRequest = 0;
         ImageFitMode imageFitMode = ImageFitMode.Fit;
         float imageZoom = 1;
         Vector2 imageOffset = Vector2.zero;
@@ -116,25 +117,30 @@ namespace CardCreator.Helpers
             // imageCanvasGroup and textureManager would still be null.
             Initialize();
             Promise result = new Promise();
+            int request = ++refreshRequest;
 
             //Refresh Image
             RemoveCurrentImage(url).Then(() => 
             {
-                return UpdateImage(url);
+                return request == refreshRequest ? UpdateImage(url) : Promise.Resolved();
             }).Then(() => 
             {
+                if (request != refreshRequest) return Promise.Resolved();
                 FitImage(url, fitMode, offset, zoom);
                 return ShowImage(url, color);
             }).Then(() => 
             {
-                imageUrl = url;
-                imageFitMode = fitMode;
-                imageOffset = offset;
-                imageZoom = zoom;
+                if (request == refreshRequest)
+                {
+                    imageUrl = url;
+                    imageFitMode = fitMode;
+                    imageOffset = offset;
+                    imageZoom = zoom;
+                }
                 result.Resolve();
             }).Catch(e => 
             {
-                SetMissingTexture(missing);
+                if (request == refreshRequest) SetMissingTexture(missing);
                 Debug.Log("Error: " + e.Message + " -> " + url);
                 result.Reject(e);
             });
@@ -176,9 +182,14 @@ namespace CardCreator.Helpers
             if (url != imageUrl && !string.IsNullOrEmpty(url))
             {
                 result = new Promise();
+                int request = refreshRequest;
                 RetrieveTexture(url).Then(texture => 
                 {
-                    image.texture = texture;
+                    if (request == refreshRequest)
+                    {
+                        image.texture = texture;
+                        image.uvRect = new Rect(0f, 0f, 1f, 1f);
+                    }
                     ((Promise)result).Resolve();
                 }).Catch(e => 
                 {
