@@ -1366,10 +1366,11 @@ namespace I2.Loc
             // only the first two keys are added.
             for (int i = 0; i < Mathf.Min(localizationKeyList.Count, values.Length); i++)   // Use the smaller count here in case they passed in more or less replacement strings than there are keys in the string.
             {
-                // Dictionary.Add throws an ArgumentException when the same name appears twice
-                // within the matched range. A translation that repeats "{[NAME]}" therefore fails
-                // here unless only one value is given.
-                localizationParamsManager.Add(localizationKeyList[i], values[i]);
+                // When the same name appears twice within the matched range, the first value
+                // given for it is kept. A translation that repeats "{[NAME]}" therefore fills
+                // every copy of it with that value.
+                if (!localizationParamsManager.ContainsKey(localizationKeyList[i]))
+                    localizationParamsManager.Add(localizationKeyList[i], values[i]);
             }
 
             // This is where the matched values are written into the text, in place of the
