@@ -70,7 +70,7 @@ namespace CardCreator
 						List<string> directories = Directory.GetDirectories(projectIconSetsPath).ToList();
 						foreach(string directory in directories)
 						{
-							iconSetNames.Add(Path.GetFileNameWithoutExtension(directory));
+							iconSetNames.Add(Path.GetFileName(directory));
 						}
 					}
 				}
@@ -80,7 +80,7 @@ namespace CardCreator
 					List<string> directories = Directory.GetDirectories(iconGalleryPath).ToList();
 					foreach(string directory in directories)
 					{
-						iconSetNames.Add(Path.GetFileNameWithoutExtension(directory));
+						iconSetNames.Add(Path.GetFileName(directory));
 					}
 				}
 			}
