@@ -135,14 +135,14 @@ namespace CardCreator.Logic
         public void Rename(string lastCode, string newCode)
         {
             CodeReplacementEntry entry;
-            if (customReplacers.TryGetValue(lastCode, out entry))
+            if (customReplacers.TryGetValue(lastCode, out entry) && (newCode == lastCode || !customReplacers.ContainsKey(newCode)))
             {
                 string customReplacement = entry.GetCustomReplacement();
 
                 // Remove former and create new CRE. Mark as dirty.
                 customReplacers.Remove(lastCode);
-                // Dictionary.Add throws if newCode already exists; by then lastCode is already
-                // removed, so the old entry is lost.
+                // newCode was checked above to be free (or equal to lastCode), so Add does not
+                // collide with another entry.
                 customReplacers.Add(newCode, new CodeReplacementEntry(newCode, customReplacement));
                 dirty = true;
 
