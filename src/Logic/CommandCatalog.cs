@@ -1375,8 +1375,9 @@ namespace CardCreator.Logic
 		{
 			InlineGraphicsManager graphicsManager = Core.Get<InlineGraphicsManager>();
 
-			// The prior values are read when the command is made; undo passes the new textureUri
+			// The prior values are read when the command is made; undo passes the old textureUri
 			// together with the old texture.
+			string lastTextureUri = graphicsManager.Get( name ).TextureUri;
 			Texture2D lastTexture = graphicsManager.Get( name )?.Sprite?.texture;
 			Color lastTint = graphicsManager.Get( name ).Tint;
 			Vector2 lastScale = graphicsManager.Get( name ).Scale;
@@ -1388,7 +1389,7 @@ namespace CardCreator.Logic
 			};
 			Action undo = () =>
 			{
-				graphicsManager.Edit( name, textureUri, lastTexture, lastTint, lastScale, lastOffset );
+				graphicsManager.Edit( name, lastTextureUri, lastTexture, lastTint, lastScale, lastOffset );
 			};
 
 			return new ClosureCommand( execute, undo );
