@@ -141,7 +141,7 @@ namespace CardCreator.Logic
                 // the next request will try the resize again.
                 TextureUtils.Resize (texture, TextureMaxSize, true).Done (resizedTexture => {
                     result.Sprite = TextureUtils.GetSprite(resizedTexture);
-                    spriteIconGalleryCache.Add(result.Name, result.Sprite);
+                    spriteIconGalleryCache[result.Name] = result.Sprite;
                     onComplete.Invoke(result);
                 }, exception => {
                     Debug.Log ("Error resizing InlineGraphics GalleryIcon texture");
