@@ -85,7 +85,8 @@ namespace CardCreator.Logic
                     List<Selectable> selectableList = GetSortedSelectables();
                     // Wrap-around is always requested, so Tab on the last element returns to the
                     // first and Shift+Tab on the first goes to the last.
-                    Selectable navigationSelectable = navigationCallback(selectableList, selectableList.IndexOf(selectable), true);
+                    int currentIndex = selectableList.IndexOf(selectable);
+                    Selectable navigationSelectable = currentIndex < 0 ? GetFirstSelectable() : navigationCallback(selectableList, currentIndex, true);
                     // Null comes back when fewer than two selectables exist, and the current
                     // selection is then left as it is.
                     if (navigationSelectable != null)
