@@ -462,6 +462,7 @@ namespace CardCreator.Logic
 					{
 						// On failure the partially built project folder is removed, while the
 						// original archive is still in place.
+						ClearReadOnlyAttributes(convertedProjectDir);
 						Directory.Delete(convertedProjectDir, true);
 					}
 				}
@@ -472,6 +473,14 @@ namespace CardCreator.Logic
 			}
 
 			return success;
+		}
+
+		void ClearReadOnlyAttributes(string folder)
+		{
+			foreach (string path in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
+			{
+				File.SetAttributes(path, FileAttributes.Normal);
+			}
 		}
 
 		void ConvertFormats(DirectoryInfo tempDir)
@@ -829,7 +838,7 @@ namespace CardCreator.Logic
 			int version = GetCollectionVersion(pack.VariablesDocument);
 			BaseVariablesConverter currentConverter = GetInitialConverter(version, pack);
 
-			for (int i = version + 1; i <= LatestOldCollectionVersion; i++)
+			for (int i = version + 1; i <= LatestOldVariablesVersion; i++)
 			{
 				currentConverter = GetConverter(i, currentConverter);
 			}
