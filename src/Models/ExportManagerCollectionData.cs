@@ -116,7 +116,7 @@ namespace CardCreator.Models
         /// <returns>Promise that will resolve once all thumbnails are generated.</returns>
         public IPromise RequestGenerateThumbnails(bool front, bool back, bool frontBleed, bool backBleed, int maxSize = 1024, bool unique = true)
         {
-            return RequestGenerateThumbnailRange(0, UniqueCardCount, front, back, frontBleed, backBleed, maxSize);
+            return RequestGenerateThumbnailRange(0, unique ? UniqueCardCount : CardCount, front, back, frontBleed, backBleed, maxSize, unique);
         }
 
         /// <summary>
@@ -138,9 +138,8 @@ namespace CardCreator.Models
                 {
                     promises[i - startCard] = RequestGenerateThumbnails(i, front, back, frontBleed, backBleed, maxSize, unique);
                 }
-                // Done rethrows an unhandled rejection instead of passing it to the returned
-                // promise.
-                Promise.All(promises).Done(promise.Resolve);
+                // A rejection from any card is passed to the returned promise.
+                Promise.All(promises).Done(promise.Resolve, promise.Reject);
             }
 
             return promise;
@@ -185,7 +184,7 @@ namespace CardCreator.Models
 
         public void ClearAllthumbnails(bool unique = true)
         {
-            ClearThumbnailRange(0, UniqueCardCount, true, true, true, true, unique);
+            ClearThumbnailRange(0, unique ? UniqueCardCount : CardCount, true, true, true, true, unique);
         }
 
         /// <summary>

@@ -20,6 +20,8 @@ namespace RSG
         IPromise Catch(Action<Exception> onRejected);
 
         void Done(Action onResolved);
+
+        void Done(Action onResolved, Action<Exception> onRejected);
     }
 
     public class Promise : IPromise
@@ -197,6 +199,11 @@ namespace RSG
 
         public void Done(Action onResolved)
         {
+            Done(onResolved, ReportUnhandled);
+        }
+
+        public void Done(Action onResolved, Action<Exception> onRejected)
+        {
             Subscribe(() =>
             {
                 try
@@ -207,7 +214,17 @@ namespace RSG
                 {
                     ReportUnhandled(exception);
                 }
-            }, ReportUnhandled);
+            }, rejected =>
+            {
+                try
+                {
+                    onRejected(rejected);
+                }
+                catch (Exception exception)
+                {
+                    ReportUnhandled(exception);
+                }
+            });
         }
 
         /// <summary>Settles <paramref name="target"/> as <paramref name="source"/> settles.</summary>
