@@ -163,7 +163,7 @@ namespace CardCreator.Models
                 return
                     (x.CardFormats.Find((y) => { return y.Id == formatId; }) != null 
                     || (
-                        x.CardFormats.Count > 0 && HasSameDimensions(x.CardFormats[0], format) ))
+                        x.CardFormats.Count > 0 && format != null && HasSameDimensions(x.CardFormats[0], format) ))
                         && x.HasSpace;
             });
             if (selectedPage == null)
