@@ -156,7 +156,7 @@ namespace CardCreator.Models
                 }
 
                 // Set split mode to None if there is only one root panel.
-                if (RootPanels.Count == 1)
+                if (result != null && RootPanels.Count == 1)
                 {
                     firstPanelToMerge.SplitMode = SplitMode.None;
                     secondPanelToMerge.SplitMode = SplitMode.None;
