@@ -76,12 +76,12 @@ namespace CardCreator.Models
 		public void DeserializeContent( string serializedContent)
 			{
 				// For example "icon:Set[Name]" gives ["Set", "Name", ""]. Input with no '[' leaves
-				// one element, so index 1 throws.
+				// one element and yields empty image data.
 				string[] extractMatches = serializedContent.Replace("icon:", "").Split(new char[2] {'[',']'});
 				string iconSetName = extractMatches[0];
-				string iconName = extractMatches[1];
+				string iconName = extractMatches.Length > 1 ? extractMatches[1] : null;
 
-				IconImageData imageData = new IconImageData(iconSetName, iconName);
+				IconImageData imageData = iconName != null ? new IconImageData(iconSetName, iconName) : new IconImageData();
 				
 				// The existing Icon's colors are kept, so Icon must not be null here.
 				Icon = new Icon(imageData, Icon.PrimaryColor, Icon.SecondaryColor);
