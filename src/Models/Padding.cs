@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 namespace CardCreator.Models
@@ -103,10 +104,10 @@ namespace CardCreator.Models
 			if ( parameters.Length == 4 )
 			{
 				padding = new Padding( 
-					float.Parse( parameters[0] ),
-					float.Parse( parameters[1] ),
-					float.Parse( parameters[2] ),
-					float.Parse( parameters[3] )
+					float.Parse( parameters[0], CultureInfo.InvariantCulture ),
+					float.Parse( parameters[1], CultureInfo.InvariantCulture ),
+					float.Parse( parameters[2], CultureInfo.InvariantCulture ),
+					float.Parse( parameters[3], CultureInfo.InvariantCulture )
 				);
 			}
 
@@ -155,7 +156,7 @@ namespace CardCreator.Models
 		/// </summary>
 		override public string ToString()
 		{
-			return string.Format("{0}, {1}, {2}, {3}", Top, Right, Bottom, Left);
+			return string.Format(CultureInfo.InvariantCulture, "{0}, {1}, {2}, {3}", Top, Right, Bottom, Left);
 		}
 
 		private bool IsEqual(Padding other)
