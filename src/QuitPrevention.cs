@@ -107,9 +107,9 @@ public class QuitPrevention : MonoBehaviour
     {
         // Clears the flags so a cancelled save-and-quit does not close the app at the next save.
         Init();
-        // dialog keeps its reference after Hide, so the dialog == null check in WantToQuit stays
-        // false and later quit attempts are refused without a dialog.
+        // The reference is cleared after Hide, so a later quit attempt shows the dialog again.
         dialog.Hide();
+        dialog = null;
     }
 
     private void OnSaveProject(IEventData eventData)
