@@ -34,6 +34,8 @@ public class ScreenAspectController : MonoBehaviour
     {
         // On screens wider than 16:9 the width is shrunk to height × aspect; on taller screens the
         // height is shrunk instead.
+        rectTransform.sizeDelta = Vector2.zero;
+
         if (Screen.width > Screen.height * aspect)
         {
             float refWidth = parentRectTransform.rect.height * aspect;
