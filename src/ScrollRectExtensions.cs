@@ -21,6 +21,9 @@ namespace CardCreator
 			float viewSize = viewBounds.size[axis];
 			float scrollableSize = contentSize - viewSize;
 
+			if (Mathf.Approximately(scrollableSize, 0f))
+				return 0f;
+
 			return distance / scrollableSize;
 		}
 
