@@ -335,13 +335,17 @@ namespace CardCreator.Serialization
             // which the Guid constructor rejects.
             Guid id = new Guid(formatNode.GetAttribute(Id));
             string name = formatNode[Name].InnerText;
-            // The description is written but not read back here, so a loaded format keeps whatever
+            // The description is read back when present; otherwise a loaded format keeps whatever
             // Description the constructor gives it.
             Guid mainPanelId = new Guid(formatNode[MainPanelId].InnerText);
             CardFormat cardFormat = new CardFormat(name, id)
             {
                 MainPanelId = mainPanelId
             };
+            if (formatNode[Description] != null)
+            {
+                cardFormat.Description = formatNode[Description].InnerText;
+            }
             ReadLayoutSettings(cardFormat, formatNode[LayoutSettings]);
             ReadLayers(cardFormat, formatNode[Layers]);
             return cardFormat;
