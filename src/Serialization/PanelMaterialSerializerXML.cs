@@ -179,7 +179,7 @@ namespace CardCreator.Serialization
                 string name = node[ImageName].InnerText;
                 Padding border = Padding.Parse(node[Borders].InnerText);
                 Padding materialPadding = Padding.Parse(node[MaterialPadding].InnerText);
-                string imagePath = GetImagePath(imagesFolder, name);
+                string imagePath = GetImagePath(imagesFolder, $"{name}.png");
                 // LoadImage resizes the empty texture to the PNG's real size, so width and height
                 // are read only after it.
                 Texture2D texture = new Texture2D(0, 0);
