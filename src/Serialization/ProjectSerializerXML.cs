@@ -105,7 +105,7 @@ namespace CardCreator.Serialization
             using (FileStream fs = File.Open(variablesPath, FileMode.Create))
             {
                 VariablesSerializerXML.Serialize(variables, fs);
-                zip.AddFile(variablesPath, CodeReplacementSerializerXML.RelativeFolder);
+                zip.AddFile(variablesPath, VariablesSerializerXML.RelativeFolder);
             }
         }
 
@@ -167,7 +167,7 @@ namespace CardCreator.Serialization
 
             PanelMaterialSerializerXML.Serialize(panelMaterials, panelMaterialsFolderInfo);
 
-            zip.AddDirectory(panelMaterialsFolder, "");
+            zip.AddDirectory(panelMaterialsFolder, PanelMaterialSerializerXML.RelativeFolder);
         }
 
         private static void SerializeInfo(Guid id, List<string> fonts, ZipFile zip, DirectoryInfo tempDir)
