@@ -179,6 +179,12 @@ namespace CardCreator.UI
 
         private void PopulateContainer(List<CardFormat> formatList)
         {
+            foreach (BlueprintPickerFormatEntry entry in entries)
+            {
+                Destroy(entry.gameObject);
+            }
+            entries.Clear();
+
             for (int i = 0; i < formatList.Count; i++)
             {
                 AddFormatEntry(formatList[i], i);
