@@ -122,8 +122,13 @@ namespace CardCreator.UI
 
         public void Hide()
         {
-            // Runs before the out tween; Hide is not guarded against a second call before the
-            // tween ends, because currentSlot is already null by then.
+            // Runs before the out tween; a second call before the tween ends does nothing,
+            // because currentSlot is already null by then.
+            if (currentSlot == null)
+            {
+                return;
+            }
+
             UnsubscribeToInputEvents();
             UnsubscribeCardControllerEvents();
             TweenPanelsOut(currentSlot);
