@@ -143,11 +143,12 @@ namespace CardCreator.UI
 
         public void Dispose()
         {
-            if (lastCardModel != null)
+            if (CardModel != null)
             {
-                lastCardModel.onCardThumbnailChanged -= UpdateCardTexture;
-                lastCardModel = null;
+                CardModel.onCardThumbnailChanged -= UpdateCardTexture;
+                CardModel = null;
             }            
+            lastCardModel = null;
 
             image.texture = null;
             this.Recycle();
