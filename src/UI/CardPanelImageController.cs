@@ -28,6 +28,7 @@ namespace CardCreator.UI
         private Tweener colorTweener;
         private Vector2 lastPanelSizeDelta;
         private bool textureWrapDirty;
+        private int backgroundRequestId;
 
         /// <summary>
         /// Editor-only wiring: assumes a RawImage child and a child Image exist, otherwise the
@@ -89,6 +90,8 @@ namespace CardCreator.UI
         {
             if (url != imageUrl)
             {
+                backgroundRequestId++;
+
                 if (string.IsNullOrEmpty(url))
                 {
                     RemoveCurrentBackground();
@@ -116,8 +119,7 @@ namespace CardCreator.UI
                 colorTweener = DOTween.To(() => tweenColor, x =>
                 {
                     maskImage.color = x;
-                    backgroundImage.color = x;
-                    backgroundImage.color = x;
+                    panelBackground.color = x;
                     tweenColor = x;
                 }, color, 0.5f).OnComplete(() =>
                 {
@@ -128,8 +130,7 @@ namespace CardCreator.UI
             else
             {
                 maskImage.color = color;
-                backgroundImage.color = color;
-                backgroundImage.color = color;
+                panelBackground.color = color;
                 panelColor = color;
             }
         } 
@@ -140,11 +141,16 @@ namespace CardCreator.UI
         /// </summary>
         private void SetBackground(string url)
         {
+            int requestId = backgroundRequestId;
+
             RemoveCurrentBackground()
             .Then(() => textureManager.GetTexture(url))
             .Done((entry) =>
             {
-                ApplyBackgroundTexture(entry.Texture);
+                if (requestId == backgroundRequestId)
+                {
+                    ApplyBackgroundTexture(entry.Texture);
+                }
             },
             (exception) =>
             {
