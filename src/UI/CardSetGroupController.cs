@@ -607,14 +607,14 @@ namespace CardCreator.UI {
 		}
 		/// <summary>
 		/// With markAsDirty set, a view that cannot be rebuilt now is flagged to be rebuilt later.
-		/// A clean view is not rebuilt. Because of the else-if, an active view that is already
+		/// Without markAsDirty, a clean view is not rebuilt. Because of the else-if, an active view that is already
 		/// dirty is rebuilt and its flag is cleared.
 		/// </summary>
 		private void RefreshModePanels(bool markAsDirty = false) {
 			if (CardSet != null) {
 				sortButton.interactable = FindSortablePanels().Count > 0;
 				if (!foldout.IsFolded) {
-					if (isThumbnailDirty && currentMode == CollectionDisplayMode.Thumbnail) {
+					if ((isThumbnailDirty || markAsDirty) && currentMode == CollectionDisplayMode.Thumbnail) {
 						thumbnailModeController.RefreshBlueprintPreview();
 						thumbnailModeController.RefreshAllSlots();
 						// This assumes the set's blueprint format is still in the project. If Find
@@ -628,7 +628,7 @@ namespace CardCreator.UI {
 						isThumbnailDirty = true;
 					}
 
-					if (isDataDirty && currentMode == CollectionDisplayMode.Data) {
+					if ((isDataDirty || markAsDirty) && currentMode == CollectionDisplayMode.Data) {
 						dataModeController.RefreshHeader();
 						dataModeController.RefreshAllRows();
 
