@@ -181,6 +181,10 @@ namespace CardCreator.UI
             {
                 controller.SetCardSize(currentCardSize);
             }
+            else
+            {
+                RefreshPreferredSize();
+            }
         }
 
         public void SetDisplayMode(CollectionDisplayMode mode)
