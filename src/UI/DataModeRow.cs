@@ -80,9 +80,12 @@ namespace CardCreator.UI {
                     cellListCopy.RemoveAt(index);
                 }
                 else {
-                    // A header with no matching cell gets a new one; FindPanel may return null if
-                    // the card has no such panel.
-                    AddCell(Card.FindPanel(x => x.FormatPanelId == header.Panel.Id));
+                    // A header with no matching cell gets a new one, unless the card has no such
+                    // panel.
+                    var panel = Card.FindPanel(x => x.FormatPanelId == header.Panel.Id);
+                    if (panel != null) {
+                        AddCell(panel);
+                    }
                 }
             }
 
