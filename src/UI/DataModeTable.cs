@@ -103,7 +103,7 @@ namespace CardCreator.UI
             CardSet = cardSet;
             format = Core.Get<ProjectManager>().Formats.Find(x => { return x.Id == cardSet.BlueprintId; });
 
-            headerDropArea.AreaId = string.Format(HEADER_DROP_AREA_ID_FORMAT, CardSet.Id);
+            headerDropArea.AreaId = string.Format(HEADER_DROP_AREA_ID_FORMAT, CardSet.BlueprintId);
             // The body area is keyed by blueprint rather than set, so rows can be dropped into
             // another table that shares the same blueprint.
             bodyDropArea.AreaId = string.Format(BODY_DROP_AREA_ID_FORMAT, CardSet.BlueprintId);
