@@ -690,7 +690,7 @@ namespace CardCreator.UI.Dialogs
                     {
                         // Trims to nine, leaving room for the colour added next, e.g. 10 stored
                         // becomes 9 plus 1.
-                        colorList.RemoveRange(9, colorList.Count - 9);
+                        colorList.RemoveRange(0, colorList.Count - 9);
                     }
                     colorList.Add(color);
                     dataBase.Save<Color32[]>(colorListId, colorList.ToArray());
