@@ -42,6 +42,7 @@ namespace CardCreator.UI.Dialogs {
 		private Color32 rgbColor;
 		private System.Action<Color> onAffirmativeClicked;
 		private System.Action onDismissiveClicked;
+		private Texture2D svRampTexture;
 
 		#endregion
 
@@ -237,7 +238,10 @@ namespace CardCreator.UI.Dialogs {
 
 		private void RefreshSVRamp() {
 			Rect ramp = SVRamp.rectTransform.rect;
-			SVRamp.texture = GenerateSVRamp(Mathf.FloorToInt(ramp.width),Mathf.FloorToInt(ramp.height),hsvColor.H);
+			if (svRampTexture != null)
+				Destroy(svRampTexture);
+			svRampTexture = GenerateSVRamp(Mathf.FloorToInt(ramp.width),Mathf.FloorToInt(ramp.height),hsvColor.H);
+			SVRamp.texture = svRampTexture;
 		}
 
 		private void RefreshSVMarker() {
