@@ -31,10 +31,15 @@ namespace CardCreator.UI
             LocalizationManager.OnLocalizeEvent -= OnLocalize;
         }
 
+        public void OnEnable()
+        {
+            OnLocalize();
+        }
+
         public void OnLocalize()
         {
-            // Inactive or disabled dropdowns are skipped, so they keep stale text until the next
-            // language change fires while they are active.
+            // Inactive or disabled dropdowns are skipped here and are refreshed when they are
+            // enabled again.
             if (!enabled || gameObject == null || !gameObject.activeInHierarchy)
             {
                 return;
