@@ -213,6 +213,9 @@ namespace CardCreator.UI {
             if(CurrentPage >= controller.TotalPageNumber()) {
                 CurrentPage = controller.TotalPageNumber() - 1;
             }
+            if(CurrentPage < 0 && controller.TotalPageNumber() > 0) {
+                CurrentPage = 0;
+            }
         }
 
         // triggers the function to change the sheet size
