@@ -134,13 +134,22 @@ namespace CardCreator.UI
         #region eventListeners
 
         /// <summary>
-        /// Only records the request. The rebuild happens in OnEnable, so a format loaded while the
-        /// preview is hidden is applied when the preview is shown again.
+        /// Rebuilds at once when the preview is active. Otherwise it records the request and the
+        /// rebuild happens in OnEnable, so a format loaded while the preview is hidden is applied
+        /// when the preview is shown again.
         /// </summary>
         private void OnNewFormatLoaded(IEventData eventData)
         {
             lastFormatEvent = eventData as InitializeFormatEvent;
-            newFormatRequested = true;
+            if (isActiveAndEnabled)
+            {
+                newFormatRequested = false;
+                StartCoroutine(this.BuildNewFormat(lastFormatEvent.Format));
+            }
+            else
+            {
+                newFormatRequested = true;
+            }
         }
 
         private void OnFormatChangeDimensions(IEventData eventData)
@@ -449,9 +458,8 @@ namespace CardCreator.UI
                 {
                     layer.RefreshSpacing();
                 }
+                SelectPanel(panelController.Panel);
             }
-
-            SelectPanel(panelController.Panel);
         }
 
         void OnPanelUpdateContent(IEventData eventData)

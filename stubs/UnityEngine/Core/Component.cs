@@ -123,6 +123,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>True while the component is enabled and its GameObject is active in the hierarchy.</summary>
+        public bool isActiveAndEnabled
+        {
+            get { return enabled && gameObject.activeInHierarchy; }
+        }
+
         internal virtual void OnEnabledChanged()
         {
         }
