@@ -110,11 +110,11 @@ namespace CardCreator.UI
 			widthInputField.inputField.onEndEdit.AddListener((string value) =>
 			{
 				float width;
-				// Unparseable text falls back to the stored width in millimetres. In inch mode
-				// that value is then divided again as if it were inches, then clamped.
+				// Unparseable text falls back to the stored width, shown in the preferred unit,
+				// so it converts back to millimetres before being clamped.
 				if (!float.TryParse(value, out width))
 				{
-					width = formatManager.CardFormat.LayoutSettings.Width;
+					width = GetPreferredMagnitudeValue(formatManager.CardFormat.LayoutSettings.Width);
 				}
 				if (settingsManager.PreferredMagnitude == Magnitude.inch)
 				{
@@ -123,8 +123,8 @@ namespace CardCreator.UI
 				// Clamped in millimetres to 1..2000 before being queued as an undoable command.
 				width = CurateInput(width);
 				historyManager.EnqueueAction(CommandCatalog.SetWidth(width));
-				// The field is rewritten with the millimetre value even in inch mode.
-				widthInputField.inputField.text = width.ToString();
+				// The field is rewritten with the value in the preferred unit.
+				UpdateWidth(width);
 			});
 
 			heightInputField.inputField.onEndEdit.AddListener((string value) =>
@@ -132,7 +132,7 @@ namespace CardCreator.UI
 				float height;
 				if (!float.TryParse(value, out height))
 				{
-					height = formatManager.CardFormat.LayoutSettings.Height;
+					height = GetPreferredMagnitudeValue(formatManager.CardFormat.LayoutSettings.Height);
 				}
 				if (settingsManager.PreferredMagnitude == Magnitude.inch)
 				{
@@ -140,7 +140,7 @@ namespace CardCreator.UI
 				}
 				height = CurateInput(height);
 				historyManager.EnqueueAction(CommandCatalog.SetHeight(height));
-				heightInputField.inputField.text = height.ToString();
+				UpdateHeight(height);
 			});
 
 			if (Enum.IsDefined(typeof(Magnitude), settingsManager.PreferredMagnitude))
