@@ -80,9 +80,9 @@ namespace CardCreator.UI
             bool showPanel = args.State;
             if (args.State)
             {
-                // SetPanel rebuilds the field controller. The OR makes no difference here, since
-                // the state is already true, so the result equals ShowInspector.
-                showPanel |= SetPanel(args.Panel.Panel);
+                // SetPanel rebuilds the field controller. The result equals ShowInspector, so a
+                // content type can keep the inspector hidden.
+                showPanel = SetPanel(args.Panel.Panel);
                 if (showPanel)
                 {
                     format = args.Format;
