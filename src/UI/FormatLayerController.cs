@@ -316,12 +316,12 @@ namespace CardCreator.UI
 
         private Rect GetWorldRect(RectTransform rt)
         {
-            // The rect starts at the bottom-left world corner; its size is the local rect size, so
-            // world scale is not applied.
+            // The rect starts at the bottom-left world corner; its size spans to the top-right
+            // world corner, so world scale is applied.
             rt.GetWorldCorners(corners);
             Vector3 origin = corners[0];
             Vector2 size = Vector2.one;
-            Vector2 finalSize = new Vector2(size.x * rt.rect.size.x, size.y * rt.rect.size.y);
+            Vector2 finalSize = new Vector2(size.x * (corners[2].x - corners[0].x), size.y * (corners[2].y - corners[0].y));
 
             return new Rect(origin, finalSize);
         }
