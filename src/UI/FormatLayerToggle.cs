@@ -268,6 +268,7 @@ namespace CardCreator.UI
             // The mask clips the advanced content while its height animates. It is turned off once
             // the row is open so that child overlays are not clipped.
             RectMask2D mask = advancedContentLayout.GetAddComponent<RectMask2D>();
+            advancedContentLayout.DOKill();
 
             if (value)
             {
