@@ -27,6 +27,7 @@ namespace CardCreator.UI
         private int selectedMaterial = 0;
         private int selectedImage = 0;
         private Color selectedColor;
+        private bool isUpdatingSlider = false;
 
         /// <summary>
         /// Guards against double setup, because SelectMaterial can run before Awake on an inactive
@@ -80,9 +81,11 @@ namespace CardCreator.UI
                 sliderField.Label = panelMaterial.Selector;
                 // Max is set before min so that setting min cannot be rejected against an old,
                 // smaller max.
+                isUpdatingSlider = true;
                 sliderField.MaterialSlider.slider.maxValue = panelMaterial.MaxRange;
                 sliderField.MaterialSlider.slider.minValue = panelMaterial.MinRange;
                 sliderField.MaterialSlider.slider.value = selectedImage;
+                isUpdatingSlider = false;
             }
             else
             {
@@ -117,7 +120,7 @@ namespace CardCreator.UI
         {
             // Fires on every slider move as a preview with isDefinitive false; the drag-end
             // handler below sends the definitive value.
-            if (imageKey != selectedImage && OnMaterialSelected != null)
+            if (!isUpdatingSlider && imageKey != selectedImage && OnMaterialSelected != null)
             {
                 RegisterAndNotifySelection(selectedMaterial, Mathf.FloorToInt(imageKey), selectedColor, false);
             }
