@@ -221,7 +221,7 @@ namespace CardCreator.UI
             FormatPanelControllerBecomeLeafEvent becomeBranchEvent = eventData as FormatPanelControllerBecomeLeafEvent;
 
             // The leaf listener was never removed, so this resubscribes everything except it; the
-            // leaf listener itself is added once more each time.
+            // leaf listener itself is replaced rather than added once more.
             this.SubscribePanelEvents(becomeBranchEvent.PanelController);
         }
 
@@ -360,6 +360,7 @@ namespace CardCreator.UI
             panel.Events.AddListener(this.OnPointerExitPanel, PointerOutOfFormatPanelEvent.EVENT_TYPE);
             panel.Events.AddListener(this.OnPanelSelectionStateChanged, FormatPanelChangeSelectionStateEvent.EVENT_TYPE);
             panel.Events.AddListener(onPanelControllerBecomeBranchCallback, FormatPanelControllerBecomeBranchEvent.EVENT_TYPE);
+            panel.Events.RemoveListener(this.OnPanelBecomeLeaf, FormatPanelControllerBecomeLeafEvent.EVENT_TYPE);
             panel.Events.AddListener(this.OnPanelBecomeLeaf, FormatPanelControllerBecomeLeafEvent.EVENT_TYPE);
         }
         #endregion
