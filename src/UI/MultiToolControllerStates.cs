@@ -54,7 +54,7 @@ namespace CardCreator.UI
 				// entry records the same point the user saw.
 				float newSplitPoint = context.FormatCard.GridController.GetFitToGridValue(panelsParent, eventData.NewSplitPoint, splitMode == SplitMode.Horizontal);
 				
-				ResizeSplittedPanels(firstPanelModel, secondPanelModel, splitMode, newSplitPoint, true);
+				ResizeSplittedPanels(firstPanelModel, secondPanelModel, splitMode, newSplitPoint, false);
 			}
 			else
 			{
