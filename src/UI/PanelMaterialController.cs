@@ -51,7 +51,7 @@ namespace CardCreator.UI
                 if (currentImage != null)
                 {
                     rectTransform.offsetMin = new Vector2(currentImage.Padding.Left, currentImage.Padding.Bottom);
-                    rectTransform.offsetMax = new Vector2(currentImage.Padding.Right, currentImage.Padding.Top);
+                    rectTransform.offsetMax = new Vector2(-currentImage.Padding.Right, -currentImage.Padding.Top);
 
                     image.sprite = currentImage.Image;
                     // The definition's tint is used only when the material allows editing.
