@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using CardCreator.UnityEvents;
 using MaterialUI;
 using UnityEngine;
@@ -20,6 +21,10 @@ namespace CardCreator.UI
         [HideInInspector] public IntEvent OnItemSelected = new IntEvent();
 
         private RectTransform dropdownTransform = null;
+
+        // The panel that last opened each shared dropdown.
+        private static readonly Dictionary<MaterialDropdown, PanelMouseController> dropdownOwners =
+            new Dictionary<MaterialDropdown, PanelMouseController>();
 
 
         protected override void Awake()
@@ -63,12 +68,15 @@ namespace CardCreator.UI
             // Resetting to -1 means no item shows as chosen, so picking the same option twice in a
             // row still counts as a new choice.
             dropdown.currentlySelected = -1;
+            dropdownOwners[dropdown] = this;
             dropdown.Show();
         }
 
         private void OnItemSelectedHandler(int option)
         {
-            OnItemSelected?.Invoke(option);
+            PanelMouseController owner;
+            if (dropdownOwners.TryGetValue(dropdown, out owner) && owner == this)
+                OnItemSelected?.Invoke(option);
         }
     }
 }
