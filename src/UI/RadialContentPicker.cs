@@ -131,6 +131,15 @@ namespace CardCreator.UI
 
             this.baseCircle.sizeDelta = Vector2.zero;
 
+            if (this.buttons != null)
+            {
+                this.UnregisterButtons(this.buttons);
+                for (int i = 0; i < this.buttons.Count; i++)
+                {
+                    this.buttons[i].Recycle();
+                }
+            }
+
             this.buttons = this.SpawnButtons();
             this.RegisterButtons(this.buttons);
 
@@ -171,6 +180,7 @@ namespace CardCreator.UI
                 this.buttons[i].Recycle();
             }
 
+            this.buttons = null;
             this.gameObject.Recycle();
         }
 
