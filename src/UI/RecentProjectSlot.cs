@@ -73,7 +73,7 @@ namespace CardCreator.UI
 			int characterCount = textGen.characterCountVisible;
 			if (info.Length > characterCount)
 			{
-				int ellipsisSize = 3;
+				int ellipsisSize = Mathf.Min(3, characterCount);
 				// Keeps the end of the path and replaces its start with three dots. With 40
 				// characters and room for 20, it shows "..." plus the last 17.
 				modifiedInfo = modifiedInfo.Substring(info.Length - characterCount + ellipsisSize, characterCount - ellipsisSize)
