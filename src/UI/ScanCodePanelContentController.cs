@@ -52,8 +52,8 @@ namespace CardCreator.UI
 
 			if (!formatPanel.IsLocked)
 			{
-				// Only an empty card value falls back to the format data; when locked, the card's
-				// own data is still used.
+				// Only an empty card value falls back to the format data; when locked, the format's
+				// own data is used.
 				if (string.IsNullOrEmpty(data))
 				{
 					data = scanCodeContentFormat.Data;
@@ -63,6 +63,10 @@ namespace CardCreator.UI
 				{
 					color = scanCodeContent.Color.Value;
 				}
+			}
+			else
+			{
+				data = scanCodeContentFormat.Data;
 			}
 
 			// With no data the image is hidden and its texture cleared, so FitImage leaves its
