@@ -39,6 +39,11 @@ namespace CardCreator.UI
             scroll.onValueChanged.AddListener(OnScroll);
         }
 
+        private void OnDestroy()
+        {
+            scroll.onValueChanged.RemoveListener(OnScroll);
+        }
+
         private void OnScroll(Vector2 position)
         {
             CheckVisibility();
