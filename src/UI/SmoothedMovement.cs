@@ -99,6 +99,7 @@ namespace CardCreator.UI
             movementTween.Set(DOTween.Sequence()
                 .AppendInterval(cardView.TweenDelay)
                 .Append(rect.DOMove(targetPosition, tweenDuration).SetEase(tweenEase).SetUpdate(UpdateType.Late))
+                .OnUpdate(() => lastPosition = rect.position)
             );
         }
 
@@ -112,13 +113,13 @@ namespace CardCreator.UI
             if(cardView.IsHidden || !initialized)
             {
                 DoInitialize();
+                // Recorded on a snap here; while tweening it is recorded as the element moves, so the next move starts from the position reached now.
+                lastPosition = newPosition;
             }
             else
             {
                 Move(newPosition);
             }
-            // Recorded in both branches so the next move starts from the position reached now.
-            lastPosition = newPosition;
         }
 
         /// <summary>

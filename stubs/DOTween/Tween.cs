@@ -20,6 +20,7 @@ namespace DG.Tweening
         internal UpdateType updateType = UpdateType.Normal;
         internal TweenCallback onStart;
         internal TweenCallback onComplete;
+        internal TweenCallback onUpdate;
         internal TweenCallback onKill;
 
         /// <summary>The sequence driving this tween, or null for a tween played on its own.</summary>
@@ -142,6 +143,7 @@ namespace DG.Tweening
             {
                 return;
             }
+            Run(onUpdate);
 
             if (p - delay >= duration && !completed)
             {

@@ -1,5 +1,5 @@
 // Stand-in for DOTween (DG.Tweening): the chained settings and callbacks of a tween
-// (SetEase, SetId, SetDelay, SetUpdate, SetRelative, OnStart, OnComplete, OnKill).
+// (SetEase, SetId, SetDelay, SetUpdate, SetRelative, OnStart, OnUpdate, OnComplete, OnKill).
 namespace DG.Tweening
 {
     /// <summary>Settings and callbacks; each returns the same tween so calls chain.</summary>
@@ -63,6 +63,16 @@ namespace DG.Tweening
             if (t != null)
             {
                 t.onStart = action;
+            }
+            return t;
+        }
+
+        /// <summary>Runs each time the tween is rendered.</summary>
+        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
+        {
+            if (t != null)
+            {
+                t.onUpdate = action;
             }
             return t;
         }
