@@ -117,6 +117,7 @@ namespace CardCreator.UI
 		private void OnPanelBecomeLeaf(IEventData eventData)
 		{
 			FormatPanelControllerBecomeLeafEvent ed = eventData as FormatPanelControllerBecomeLeafEvent;
+			ed.PanelController.Events.RemoveListener(OnPanelBecomeLeaf, FormatPanelControllerBecomeLeafEvent.EVENT_TYPE);
 			// A panel that turns back into a leaf lost its listeners when it became a branch, so
 			// they are added again here.
 			SubscribePanelEvents(ed.PanelController);
