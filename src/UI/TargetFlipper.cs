@@ -47,6 +47,8 @@ namespace CardCreator.UI
 			// Completes any running flip first, so its completion callbacks fire before the new
 			// flip starts.
 			DOTween.Kill(TweenId, true);
+			// Completing the flip may start its downward hop, which is then completed as well.
+			DOTween.Kill(TweenId, true);
 			
 			bool halfFlipReached = false;
 			
@@ -56,9 +58,9 @@ namespace CardCreator.UI
 					transform.DOMoveY(50f, flipTime * 0.5f).SetRelative(true).SetEase(Ease.OutQuad)
 						.OnComplete(() =>
 						{
-							// Created in a callback, so it is not part of the sequence and carries
-							// no id.
-							transform.DOMoveY(-50f, flipTime * 0.5f).SetRelative(true).SetEase(Ease.InQuad);
+							// Created in a callback, so it is not part of the sequence, but it
+							// carries the same id.
+							transform.DOMoveY(-50f, flipTime * 0.5f).SetRelative(true).SetEase(Ease.InQuad).SetId(TweenId);
 						})
 				)
 				.Join(
