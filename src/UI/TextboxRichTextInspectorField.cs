@@ -39,10 +39,11 @@ namespace CardCreator.UI {
 
 		public void Icon() {
 			interfaceManager.OpenIconPickerDialog(null, (Icon icon) => {
-				// Inserted at the selection start without removing the selection; the icon token
-				// is in braces, not angle brackets, so tag cleanup leaves it alone.
+				// Inserted at the selection start, clamped to the current text, without removing the
+				// selection; the icon token is in braces, not angle brackets, so tag cleanup leaves
+				// it alone.
 				string tag = "{" + icon.Image.IconSetName + "/" + icon.Image.IconName + "}";
-				inputField.text = inputField.text.Insert(richTextHelper.selectionStart, tag);
+				inputField.text = inputField.text.Insert(Math.Min(richTextHelper.selectionStart, inputField.text.Length), tag);
 				inputField.Select();
 				StartCoroutine(ReSelectInputField(tag.Length));
 			}, false);
@@ -78,8 +79,11 @@ namespace CardCreator.UI {
 		}
 
 		void SetSize(string input) {
-			// int.Parse throws on non-numeric or empty prompt input.
-			int size = int.Parse(input);
+			// Non-numeric or empty prompt input applies no tag.
+			int size;
+			if (!int.TryParse(input, out size)) {
+				return;
+			}
 			inputField.text = ApplyTag(inputField.text, "size", "=" + size);
 			inputField.Select();
 			// "<size=" plus ">" plus the digits: 8 for one digit, e.g. "<size=9>", and 9 for two,
@@ -95,13 +99,15 @@ namespace CardCreator.UI {
 		string ApplyTag(string inputText, string tagId, string tagParameters = "") {
 			string output = inputText;
 			if (output.Length > 0) {
-				// Relies on the stored selection still fitting the current text; Substring throws
-				// if the text has shrunk since it was recorded.
-				string selection = output.Substring(richTextHelper.selectionStart, richTextHelper.selectionLength);
-				output = output.Remove(richTextHelper.selectionStart, richTextHelper.selectionLength);
+				// The stored selection is clamped to the current text, which may have shrunk since
+				// it was recorded.
+				int start = Math.Min(richTextHelper.selectionStart, output.Length);
+				int length = Math.Min(richTextHelper.selectionLength, output.Length - start);
+				string selection = output.Substring(start, length);
+				output = output.Remove(start, length);
 				var openingTag = "<" + tagId + tagParameters + ">";
 				var closingTag = "</" + tagId + ">";
-				output = output.Insert(richTextHelper.selectionStart, openingTag + selection + closingTag);
+				output = output.Insert(start, openingTag + selection + closingTag);
 			}
 			output = RemoveUnbalancedTags(output);
 			return output;
