@@ -98,9 +98,8 @@ namespace CardCreator.UI
             Vector2 size = GetCellSize(cardSize, cardAspect);
             int maxHorizontalCount = GetMaxHorizontalSlots(availableGridWidth, size.x);
             // Rows round up, so 7 cards at 3 per row need 3 rows. maxHorizontalCount comes from
-            // GetMaxHorizontalSlots and can reach 0, which makes this division yield a non-finite
-            // value.
-            int verticalCount = Mathf.CeilToInt((float)cardCount / maxHorizontalCount);
+            // GetMaxHorizontalSlots and can reach 0; the grid still places one card per row then.
+            int verticalCount = Mathf.CeilToInt((float)cardCount / Mathf.Max(1, maxHorizontalCount));
 
             float gridHeight =
                 size.y * verticalCount
