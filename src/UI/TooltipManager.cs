@@ -44,16 +44,22 @@ namespace CardCreator.UI
 
         public static void Show(string text)
         {
-            // Fades in only when hidden; while shown only the text changes, so moving between
+            // Fades in only when hidden; while fully shown only the text changes, so moving between
             // targets does not flicker.
+            var canvasGroup = instance.tooltip.GetOrAddComponent<CanvasGroup>();
             if (!instance.tooltip.gameObject.activeSelf)
             {
-                var canvasGroup = instance.tooltip.GetOrAddComponent<CanvasGroup>();
                 canvasGroup.alpha = 0.0f;
                 // Placed before being activated so it does not appear at the old position for a
                 // frame.
                 instance.tooltip.SetPosition(UnityEngine.EventSystems.EventSystem.current.currentInputModule.input.mousePosition);
                 instance.tooltip.gameObject.SetActive(true);
+                canvasGroup.DOFade(1.0f, 0.2f);
+            }
+            else if (DOTween.IsTweening(canvasGroup))
+            {
+                // A running fade-out is replaced so it cannot deactivate the tooltip.
+                DOTween.Kill(canvasGroup);
                 canvasGroup.DOFade(1.0f, 0.2f);
             }
 
