@@ -22,10 +22,10 @@ namespace CardCreator.UI {
 		public VerticalAlignmentEvent OnSelectedToggleChange { get { return onSelectedToggleChange; } }
 
 		/// <summary>
-		/// Reports HorizontalAlignment although it edits vertical alignment.
+		/// Reports VerticalAlignment, matching the alignment it edits.
 		/// </summary>
 		public override InspectorFieldType FieldType {
-			get { return InspectorFieldType.HorizontalAlignment; }
+			get { return InspectorFieldType.VerticalAlignment; }
 		}
 
 		private void Awake() {
