@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 namespace CardCreator.Utils
@@ -17,9 +18,9 @@ namespace CardCreator.Utils
             if (elements.Length == 2)
             {
                 float x, y;
-                // float.TryParse uses the current culture, so the decimal separator depends on the
-                // machine's settings.
-                if (float.TryParse(elements[0], out x) && float.TryParse(elements[1], out y))
+                // Read with the invariant culture, as Serialize writes, so the decimal separator
+                // does not depend on the machine's settings.
+                if (float.TryParse(elements[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x) && float.TryParse(elements[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
                 {
                     vector = new Vector2(x, y);
                     success = true;
