@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Atto;
@@ -24,6 +25,7 @@ namespace CardCreator.Tests
         internal static CollectionManager Collection => Core.Get<CollectionManager>();
         internal static FormatManager Formats => Core.Get<FormatManager>();
         static List<CardSet> Sets => Collection.CardCollection.CardSetList;
+        private readonly CultureInfo culture = CultureInfo.CurrentCulture;
 
         /// <summary>
         /// SplashView.NewDeck, then the history cleared as the collection screen does on a new
@@ -56,6 +58,7 @@ namespace CardCreator.Tests
         {
             History.Clear();
             Core.Get<Clipboard>().Clear();
+            CultureInfo.CurrentCulture = culture;
         }
 
         /// <summary>
@@ -173,11 +176,13 @@ namespace CardCreator.Tests
 
         /// <summary>
         /// Job 12: the inspectors' content commands on a card's text, image, icon and scan-code
-        /// panels, and its panel enable, padding and rotation, survive a save and reopen.
+        /// panels, and its panel enable, padding and rotation, survive a save and reopen, also where
+        /// the decimal separator is a comma and where the card enables a panel its blueprint disables.
         /// </summary>
         [Fact]
         public void CardPanelContentIsUpdated()
         {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             NewProject();
             CardSet set = AddSetWithNewBlueprint();
             PanelType[] types = { PanelType.Text, PanelType.Image, PanelType.Icon, PanelType.ScanCode };
@@ -190,13 +195,14 @@ namespace CardCreator.Tests
             {
                 History.EnqueueAction(CommandCatalog.SetPanelContentType(ids[i], types[i]));
             }
+            History.EnqueueAction(CommandCatalog.SetPanelEnabled(ids[3], false));
             CardInfo card = set.CardList[0];
             Func<int, CardPanel> panel = i => Sets[0].CardList[0].GetFormatPanel(ids[i]);
             Icon icon = new Icon(new IconImageData("game", "sword"), new Color(1f, 0f, 0f, 1f));
             Padding padding = new Padding(0.1f, 0.05f, 0.1f, 0.05f);
 
             SetText(card, ids[0], "Hello");
-            History.EnqueueAction(CommandCatalog.UpdatePanelContent<ImagePanelContent>(panel(1).Id, c => { c.Uri = "https://example.com/art.png"; c.Zoom.Value = 2f; }));
+            History.EnqueueAction(CommandCatalog.UpdatePanelContent<ImagePanelContent>(panel(1).Id, c => { c.Uri = "https://example.com/art.png"; c.Zoom.Value = 2f; c.Offset.Value = new Vector2(0.25f, 0.5f); }));
             History.EnqueueAction(CommandCatalog.UpdatePanelContent<IconPanelContent>(panel(2).Id, c => c.Icon = icon));
             History.EnqueueAction(CommandCatalog.UpdatePanelContent<ScanCodePanelContent>(panel(3).Id, c => c.Data = "12345"));
             History.EnqueueAction(CommandCatalog.SetCollectionPanelEnabled(panel(0).Id, false));
@@ -208,12 +214,14 @@ namespace CardCreator.Tests
             ImagePanelContent image = (ImagePanelContent)panel(1).PanelContent;
             Assert.Equal("https://example.com/art.png", image.Uri);
             Assert.Equal(2f, image.Zoom.Value);
+            Assert.Equal(new Vector2(0.25f, 0.5f), image.Offset.Value);
             Icon savedIcon = ((IconPanelContent)panel(2).PanelContent).Icon;
             Assert.Equal(icon.Image, savedIcon.Image);
             Assert.Equal(icon.PrimaryColor, savedIcon.PrimaryColor);
             Assert.Equal("12345", ((ScanCodePanelContent)panel(3).PanelContent).Data);
             Assert.False(panel(0).IsEnabled);
             Assert.True(panel(1).IsEnabled);
+            Assert.True(panel(3).IsEnabled);
             Assert.Equal(padding, panel(1).Padding.Value);
             Assert.False(panel(0).Padding.IsSet);
             Assert.Equal(PanelRotationType.Rot90, panel(2).Rotation);

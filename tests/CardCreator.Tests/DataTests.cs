@@ -103,7 +103,7 @@ namespace CardCreator.Tests
 
         /// <summary>Job 18: custom codes added, edited, renamed and removed as the collection
         /// data dialog does (commands through the history), resolved in card text, saved in
-        /// variables.json and read back on open.</summary>
+        /// variables.json and read back on open. A rename onto a code in use is refused.</summary>
         [Fact]
         public void VariablesAreResolvedAndSavedInVariablesJson()
         {
@@ -115,6 +115,7 @@ namespace CardCreator.Tests
             history.EnqueueAction(CommandCatalog.UpdateCodeReplacement("code1", "7 mana"));
             history.EnqueueAction(CommandCatalog.RenameCodeReplacer("code1", "cost"));
             history.EnqueueAction(CommandCatalog.AddCodeReplacer("gone", "x"));
+            history.EnqueueAction(CommandCatalog.RenameCodeReplacer("cost", "gone"));
             history.EnqueueAction(CommandCatalog.RemoveCodeReplacer("gone"));
 
             CodeReplacementResolver resolver = new CodeReplacementResolver(card);
@@ -135,7 +136,8 @@ namespace CardCreator.Tests
 
         /// <summary>Job 19: an inline graphic added, edited, renamed, tinted and removed as the
         /// collection data dialog does; its image loaded through TextureManager (a TinyBrowser
-        /// coroutine) and shrunk, kept in variables.json with the image copied into the project.</summary>
+        /// coroutine) and shrunk, kept in variables.json with the image copied into the project;
+        /// undoing an edit brings back the image path.</summary>
         [Fact]
         public void InlineGraphicsAddEditRenameTintRemove()
         {
@@ -173,6 +175,11 @@ namespace CardCreator.Tests
             Assert.Null(Core.Get<VariablesManager>().GetEntry("crest"));
             history.Undo();
             Assert.Equal(Green, graphics.Get("crest").Tint);
+
+            string savedUri = graphics.Get("crest").TextureUri;
+            history.EnqueueAction(CommandCatalog.EditInlineGraphic("crest", uri, texture, Green, Vector2.one, Vector2.zero));
+            history.Undo();
+            Assert.Equal(savedUri, graphics.Get("crest").TextureUri);
         }
 
         /// <summary>Job 20: a card set exported to output/&lt;ts&gt;/csv/&lt;project&gt; - &lt;set&gt;.csv,
