@@ -89,16 +89,6 @@ namespace UnityEngine
             return m_GameObject.GetComponents<T>();
         }
 
-        public void SendMessage(string methodName)
-        {
-            m_GameObject.SendMessage(methodName);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            m_GameObject.SendMessage(methodName, value);
-        }
-
         /// <summary>Called by GameObject right after the component joined it (engine components set themselves up).</summary>
         internal virtual void OnAddedToGameObject()
         {

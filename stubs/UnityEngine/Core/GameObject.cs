@@ -290,44 +290,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null);
-        }
-
-        /// <summary>Calls the named method (any visibility, with no parameter or one) on every MonoBehaviour here.</summary>
-        public void SendMessage(string methodName, object value)
-        {
-            bool received = false;
-            foreach (Component c in m_Components.ToArray())
-            {
-                MonoBehaviour behaviour = c as MonoBehaviour;
-                if (behaviour == null || behaviour.m_Destroyed)
-                {
-                    continue;
-                }
-                MethodInfo method = Lifecycle.FindMessageMethod(behaviour.GetType(), methodName, value);
-                if (method == null)
-                {
-                    continue;
-                }
-                received = true;
-                object[] args = method.GetParameters().Length == 0 ? null : new[] { value };
-                try
-                {
-                    method.Invoke(behaviour, args);
-                }
-                catch (TargetInvocationException e)
-                {
-                    Debug.LogException(e.InnerException ?? e);
-                }
-            }
-            if (!received)
-            {
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-        }
-
         /// <summary>The first active GameObject with this name, or a path such as "Parent/Child".</summary>
         public static GameObject Find(string name)
         {

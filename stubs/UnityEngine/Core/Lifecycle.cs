@@ -68,32 +68,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>A method for SendMessage: no parameter, or one that accepts the value.</summary>
-        internal static MethodInfo FindMessageMethod(Type type, string name, object value)
-        {
-            MethodInfo noParameter = null;
-            for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
-            {
-                foreach (MethodInfo candidate in t.GetMethods(DeclaredInstance))
-                {
-                    if (candidate.Name != name || candidate.ContainsGenericParameters)
-                    {
-                        continue;
-                    }
-                    ParameterInfo[] parameters = candidate.GetParameters();
-                    if (parameters.Length == 1 && (value == null ? !parameters[0].ParameterType.IsValueType : parameters[0].ParameterType.IsInstanceOfType(value)))
-                    {
-                        return candidate;
-                    }
-                    if (parameters.Length == 0 && noParameter == null)
-                    {
-                        noParameter = candidate;
-                    }
-                }
-            }
-            return noParameter;
-        }
-
         internal static void AwakeAndEnable(MonoBehaviour behaviour)
         {
             if (!behaviour.m_Awoken)

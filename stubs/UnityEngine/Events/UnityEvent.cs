@@ -50,16 +50,6 @@ namespace UnityEngine.Events
         {
             return 0;
         }
-
-        public Object GetPersistentTarget(int index)
-        {
-            throw new ArgumentOutOfRangeException(nameof(index), "This event has no persistent listeners.");
-        }
-
-        public string GetPersistentMethodName(int index)
-        {
-            throw new ArgumentOutOfRangeException(nameof(index), "This event has no persistent listeners.");
-        }
     }
 
     [Serializable]
