@@ -607,8 +607,8 @@ namespace CardCreator.UI {
 		}
 		/// <summary>
 		/// With markAsDirty set, a view that cannot be rebuilt now is flagged to be rebuilt later.
-		/// Without markAsDirty, a clean view is not rebuilt. Because of the else-if, an active view that is already
-		/// dirty is rebuilt and its flag is cleared.
+		/// The shown view is then rebuilt at once. Without markAsDirty, a clean view is not
+		/// rebuilt, and an active view that is already dirty is rebuilt and its flag is cleared.
 		/// </summary>
 		private void RefreshModePanels(bool markAsDirty = false) {
 			if (CardSet != null) {

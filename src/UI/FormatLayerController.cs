@@ -320,8 +320,7 @@ namespace CardCreator.UI
             // world corner, so world scale is applied.
             rt.GetWorldCorners(corners);
             Vector3 origin = corners[0];
-            Vector2 size = Vector2.one;
-            Vector2 finalSize = new Vector2(size.x * (corners[2].x - corners[0].x), size.y * (corners[2].y - corners[0].y));
+            Vector2 finalSize = new Vector2(corners[2].x - corners[0].x, corners[2].y - corners[0].y);
 
             return new Rect(origin, finalSize);
         }

@@ -113,7 +113,8 @@ namespace CardCreator.UI
             if(cardView.IsHidden || !initialized)
             {
                 DoInitialize();
-                // Recorded on a snap here; while tweening it is recorded as the element moves, so the next move starts from the position reached now.
+                // Recorded on a snap here; while tweening it is recorded as the element moves, so
+                // the next move starts from the position reached now.
                 lastPosition = newPosition;
             }
             else
