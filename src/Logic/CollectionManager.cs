@@ -236,9 +236,9 @@ namespace CardCreator.Logic
             var panel = cardCollection.FindPanel(x => x.Id == panelId);
             if (panel != null)
             {
-                // The previous padding is cast out before the new value is written, so the event
-                // can carry both values.
-                var previousPadding = (Padding)panel.Padding.Value;
+                // The previous padding is read before the new value is written, so the event can
+                // carry both values.
+                var previousPadding = panel.Padding.Value;
                 panel.Padding.Value = padding;
 
                 var cardInfo = cardCollection.FindCardByPanel(x => x.Id == panelId);

@@ -1273,7 +1273,7 @@ namespace CardCreator.Logic
                 
                 IImageSerializerService imageSerializerService = Core.Get<IImageSerializerService>();
                 imageSerializerService.ExportImage(
-                    $"{path}/{(int)(lastCardInBatchIndex / gridSize + 1 + batchCounter)}{(drawBacks ? "b" : "f")}.{fileExtension}",
+                    $"{path}/{lastCardInBatchIndex / gridSize + 1 + batchCounter}{(drawBacks ? "b" : "f")}.{fileExtension}",
                     normalTextureLayout,
                     PrintSettings.OutputFormatType, Mathf.Clamp(PrintSettings.ImageQuality * 25, 0, 100));
 

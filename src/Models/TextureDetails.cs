@@ -32,7 +32,7 @@ namespace CardCreator.Models
                 if (texture is Texture2D)
                 {
                     textureFormat = (texture as Texture2D).format;
-                    mipMapCount = ((Texture2D)texture as Texture2D).mipmapCount;
+                    mipMapCount = (texture as Texture2D).mipmapCount;
                 }
                 else if (texture is Cubemap)
                 {
@@ -129,7 +129,7 @@ namespace CardCreator.Models
                 {
                     var tex = texture as Texture2D;
                     var bitsPerPixel = GetBitsPerPixel(tex.format);
-                    var mipMapCount = ((Texture2D)tex).mipmapCount;
+                    var mipMapCount = tex.mipmapCount;
                     // Each mip level is half the size on both sides. For 256x256 RGBA32 with 3
                     // mips: 262144 + 65536 + 16384 bytes.
                     for (int i = 1; i <= mipMapCount; ++i)

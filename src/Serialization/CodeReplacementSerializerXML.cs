@@ -93,8 +93,8 @@ namespace CardCreator.Serialization {
 
         private static CodeReplacementEntry ReadCodeReplacement(XmlElement codeReplacement){
             // A missing <code> or <value> element throws a NullReferenceException.
-            string code = ((XmlNode) codeReplacement[Code]).InnerText;
-            string value = ((XmlNode) codeReplacement[Value]).InnerText;
+            string code = codeReplacement[Code].InnerText;
+            string value = codeReplacement[Value].InnerText;
             return new CodeReplacementEntry(code, value);
         }
 

@@ -273,7 +273,7 @@ namespace CardCreator.UI
         private void OnCellFocusedHandler(DataModeCell cell)
         {
             var viewportTransform = collectionScrollRect.viewport.transform as RectTransform;
-            var targetTransform = (cell as DataModeCell).transform as RectTransform;
+            var targetTransform = cell.transform as RectTransform;
 
             // The viewport rect is in its own local space, and the target bounds are converted
             // into that same space so the two can be compared.

@@ -19,7 +19,7 @@ namespace CardCreator.UI
 
         public override void PopulateFieldsContainer()
         {
-            iconField = AddField<IconInspectorField>() as IconInspectorField;
+            iconField = AddField<IconInspectorField>();
             iconField.Label = "Icon";
             iconField.ShowClearButton = true;
 

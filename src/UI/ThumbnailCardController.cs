@@ -81,8 +81,8 @@ namespace CardCreator.UI
 		private void ResizePreview(Vector2 cardSize)
 		{
 			var layoutSizeChanged = 
-				layoutElement.preferredWidth != (float)cardSize.x ||
-				layoutElement.preferredHeight != (float)cardSize.y;
+				layoutElement.preferredWidth != cardSize.x ||
+				layoutElement.preferredHeight != cardSize.y;
 
 			layoutElement.preferredWidth = cardSize.x;
 			layoutElement.preferredHeight = cardSize.y;
