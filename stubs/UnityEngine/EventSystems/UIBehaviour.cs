@@ -32,7 +32,7 @@ namespace UnityEngine.EventSystems
         /// <summary>True while the component is enabled and its GameObject is active in the hierarchy.</summary>
         public virtual bool IsActive()
         {
-            return enabled && gameObject.activeInHierarchy;
+            return isActiveAndEnabled;
         }
     }
 }
