@@ -372,6 +372,8 @@ namespace CardCreator.Logic
                 //Clear the output pages to avoid leaks
                 cardList.ForEach(card => card.ClearThumbnail(false, false, printType == PrintType.Front, printType == PrintType.Back));
                 returnPromise.Resolve();
+            }).Catch(e => {
+                returnPromise.Reject(e);
             });
 
             return returnPromise;
@@ -526,6 +528,7 @@ namespace CardCreator.Logic
 
         private void CancelExportRoutine() {
             HelperMonoBehaviour.StopAllCoroutines();
+            IsExporting = false;
         }
         
         private List<ExportManagerTask> GetTasks(DialogProgressWrapper dialog = null) {
@@ -805,11 +808,14 @@ namespace CardCreator.Logic
                 }
             }
 
-            // The PDF is saved only after every page promise resolves. A rejected page skips
-            // saving and leaves returnPromise unresolved.
+            // The PDF is saved only after every page promise resolves. A rejected page, or a
+            // failed save, rejects returnPromise.
             Promise.All(promises)
                 .Then(() => doc.SavePDF(path))
-                .Then(() => returnPromise.Resolve());
+                .Then(() => returnPromise.Resolve())
+                .Catch(e => {
+                    returnPromise.Reject(e);
+                });
             
             return returnPromise;
         }
@@ -1026,12 +1032,17 @@ namespace CardCreator.Logic
 
         private IEnumerator ExportRoutine() {
             IsExporting = true;
+            PrintType originalPrintType = PrintSettings.PrintType;
+            GuidesType originalGuideType = PrintSettings.GuideType;
             FileUtils.CreateDirectory(FullExportPath);
             DialogProgress dialog = interfaceManager.ShowLoadingDialog(ScriptLocalization.Export.Start);
             DialogProgressWrapper dialogWrapper = new DialogProgressWrapper(dialog);
-            // While the export runs, closing the dialog cancels it. After the tasks finish, the
-            // callback is switched to the success toast before Hide.
+            // While the export runs, closing the dialog cancels it and puts back the print type
+            // and guides a stopped PDF routine had switched. After the tasks finish, the callback
+            // is switched to the success toast before Hide.
             dialog.callbackHideAnimationOver = () => {
+                PrintSettings.PrintType = originalPrintType;
+                PrintSettings.GuideType = originalGuideType;
                 CancelExportProcess(dialog);
             };
             List<ExportManagerTask> tasks = GetTasks(dialogWrapper);
@@ -1108,6 +1119,13 @@ namespace CardCreator.Logic
             bool generatingThumbnails = true;
             ExportCardData.RequestGenerateThumbnailsBatch(batch,front, back, frontBleed, backBleed, maxSize).Done(() => {
                 generatingThumbnails = false;
+            }, (_e) => {
+                string message = ScriptLocalization.Export.ImageError;
+                LocalizationManager.ApplyLocalizationParams(
+                    ref message,
+                    new Dictionary<string, object> { { MESSAGE_PARAMETER_TAG, _e.Message } });
+                interfaceManager.ShowToast(message);
+                generatingThumbnails = false;
             });
             while (generatingThumbnails) {
                 if (dialog != null) {
@@ -1130,10 +1148,16 @@ namespace CardCreator.Logic
 
             Promise.All(promises).Then(() => {
                 processing = false;
+            }).Catch((_e) => {
+                string message = ScriptLocalization.Export.ImageError;
+                LocalizationManager.ApplyLocalizationParams(
+                    ref message,
+                    new Dictionary<string, object> { { MESSAGE_PARAMETER_TAG, _e.Message } });
+                interfaceManager.ShowToast(message);
+                processing = false;
             });
 
-            // WaitWhile is used because a single rejected card promise keeps processing true, and
-            // the routine then never finishes.
+            // The routine waits until every card is written, or one of them fails.
             yield return new WaitWhile(() => processing);
         }
         
