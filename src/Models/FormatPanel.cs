@@ -6,8 +6,8 @@ using UnityEngine;
 namespace CardCreator.Models
 {
     /// <summary>
-    /// A node in a layer's panel tree. Anchors are fractions of the face, not of the parent: child
-    /// splits lerp between the panel's own anchors.
+    /// A node in a layer's panel tree. Anchors are fractions of the parent panel, or of the face
+    /// for a root panel: a full-size child spans 0..1.
     /// </summary>
     public class FormatPanel : IPanel
     {        
@@ -160,8 +160,8 @@ namespace CardCreator.Models
                 // direction.
                 SplitMode = mode;
                 var panelToSplit = Children.Count == 0 ? this : GetChildToSplit(mode, splitPoint);
-                // Converts the 0..1 split point to face space. For a child spanning 0.2..0.6, a
-                // split at 0.5 gives 0.4.
+                // Converts the 0..1 split point to the parent's space. For a child spanning
+                // 0.2..0.6, a split at 0.5 gives 0.4.
                 splitPoint = CalculateSplitPointRelativeToParent(panelToSplit, mode, splitPoint);
                 var splitResult = SplitInTwo(panelToSplit, mode, splitPoint);
                 if (panelToSplit != this)
@@ -227,8 +227,8 @@ namespace CardCreator.Models
         #region Private methods
         
         /// <summary>
-        /// Horizontal splits use the y range and vertical splits use x, the opposite of the axes
-        /// read by GetAnchorValue.
+        /// Horizontal splits use the y range and vertical splits use x, the axes read by
+        /// GetAnchorValue.
         /// </summary>
         private float CalculateSplitPointRelativeToParent(FormatPanel panelToSplit, SplitMode mode, float splitPoint)
         {
@@ -288,10 +288,9 @@ namespace CardCreator.Models
             FormatPanel child = null;
             for (int i = 0; child == null && i < Children.Count; ++i)
             {
-                // The lower bound is exclusive and the upper bound inclusive, so a point that lies
-                // on a shared edge picks the earlier child. A point outside every child returns
-                // null.
-                if (splitPoint > GetAnchorValue(mode, Children[i].AnchorMin) &&
+                // Both bounds are inclusive and the first match wins, so a point that lies on a
+                // shared edge picks the earlier child. A point outside every child returns null.
+                if (splitPoint >= GetAnchorValue(mode, Children[i].AnchorMin) &&
                     splitPoint <= GetAnchorValue(mode, Children[i].AnchorMax))
                 {
                     child = Children[i];
@@ -334,10 +333,10 @@ namespace CardCreator.Models
             switch (mode)
             {
                 case SplitMode.Horizontal:
-                    result = anchor.x;
+                    result = anchor.y;
                     break;
                 case SplitMode.Vertical:
-                    result = anchor.y;
+                    result = anchor.x;
                     break;
             }
             return result;
