@@ -4,7 +4,8 @@ using UnityEngine;
 namespace CardCreator.PDF
 {
     /// <summary>
-    /// sharpPDF back end; Width and Height are read from the sharpPDF page and used to flip Y.
+    /// sharpPDF back end; Width and Height are in whole millimetres, the units drawing takes, as
+    /// on the PdfSharp back end. Y is flipped against the sharpPDF page's height in points.
     /// </summary>
     public class SharpPdfPageWrapper : IPdfPage
     {
@@ -15,14 +16,14 @@ namespace CardCreator.PDF
             this.page = page;
         }
 
-        public int Width { get { return page.width; } }
-        public int Height { get { return page.height; } }
+        public int Width { get { return (int)SharpPdfUtils.MMToPostScript(new Vector2(page.width, page.height)).x; } }
+        public int Height { get { return (int)SharpPdfUtils.MMToPostScript(new Vector2(page.width, page.height)).y; } }
 
         public void DrawImage(Texture2D image, Vector2 position, Vector2 newSize)
         {
             // Points are scaled by 2.8346457 and then flipped against the page height, because
             // this back end's origin is at the bottom.
-            position = SharpPdfUtils.GetConvertedPoint(position, Height);
+            position = SharpPdfUtils.GetConvertedPoint(position, page.height);
             newSize = SharpPdfUtils.PostScriptToMM(newSize);
 
             SharpPdfPageUnityAdapter.DrawImage(page, image, position, newSize);
@@ -30,8 +31,8 @@ namespace CardCreator.PDF
 
         public void DrawLine(Vector2 initPoint, Vector2 endPoint, Color lineColor, int lineWidth)
         {
-            initPoint = SharpPdfUtils.GetConvertedPoint(initPoint, Height);
-            endPoint = SharpPdfUtils.GetConvertedPoint(endPoint, Height);
+            initPoint = SharpPdfUtils.GetConvertedPoint(initPoint, page.height);
+            endPoint = SharpPdfUtils.GetConvertedPoint(endPoint, page.height);
 
             SharpPdfPageUnityAdapter.DrawLine(page, initPoint, endPoint, lineColor, lineWidth);
         }
@@ -43,8 +44,8 @@ namespace CardCreator.PDF
 
         public void DrawRectangle(Vector2 initPoint, Vector2 endPoint, Color strokeColor, Color fillColor, int borderWidth)
         {
-            initPoint = SharpPdfUtils.GetConvertedPoint(initPoint, Height);
-            endPoint = SharpPdfUtils.GetConvertedPoint(endPoint, Height);
+            initPoint = SharpPdfUtils.GetConvertedPoint(initPoint, page.height);
+            endPoint = SharpPdfUtils.GetConvertedPoint(endPoint, page.height);
 
             SharpPdfPageUnityAdapter.DrawRectange(page, initPoint, endPoint, strokeColor, fillColor, borderWidth);
         }
