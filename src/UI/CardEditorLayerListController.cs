@@ -59,9 +59,9 @@ namespace CardCreator.UI {
 					CardEditorLayerItemController item = GameObject.Instantiate(listItemPrefab, listContainer);
 					// Resets the scale, which can differ after parenting under the UI container.
 					item.GetComponent<RectTransform>().localScale = Vector3.one;
-					item.Initialize(layers[i], cardSide, i);
-
+					// Subscribed first, so the item's initial show event reaches the card layer.
 					SubscribeToItemEvents(item);
+					item.Initialize(layers[i], cardSide, i);
 
 					layerItems.Add(item);
 				}
