@@ -195,27 +195,28 @@ namespace CardCreator.UI {
 
         private void UpdateFromText(IPanelContent content) {
             var textContent = content as TextPanelContent;
+            // lastValue is what OnInputEndEdit compares against to detect a real edit, so it
+            // follows the model even when the field already shows the value.
+            lastValue = textContent.Text.Value;
             // Assigning identical text is skipped, so the caret is not disturbed by a refresh of
             // the cell being edited.
             if (inputField.inputField.text != textContent.Text.Value) {
-                // lastValue is what OnInputEndEdit compares against to detect a real edit.
-                lastValue = textContent.Text.Value;
                 inputField.inputField.text = textContent.Text.Value;
             }
         }
 
         private void UpdateFromImage(IPanelContent content) {
             var imageContent = content as ImagePanelContent;
+            lastValue = imageContent.Uri;
             if (inputField.inputField.text != imageContent.Uri) {
-                lastValue = imageContent.Uri;
                 inputField.inputField.text = imageContent.Uri;
             }
         }
 
         private void UpdateFromScanCode(IPanelContent content) {
             var scanCodeContent = content as ScanCodePanelContent;
+            lastValue = scanCodeContent.Data;
             if (inputField.inputField.text != scanCodeContent.Data) {
-                lastValue = scanCodeContent.Data;
                 inputField.inputField.text = scanCodeContent.Data;
             }
         }
