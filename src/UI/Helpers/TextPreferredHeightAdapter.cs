@@ -98,13 +98,13 @@ namespace CardCreator.UI.Helpers {
 		#region private methods
 
 		/// <summary>
-		/// dirty is cleared after the call, so a retry that fails again ends up with dirty false
-		/// and no further retries until the next UpdateHeight call.
+		/// dirty is cleared before the call, so a retry that fails again sets it anew and Update
+		/// retries on the next frame.
 		/// </summary>
 		private void RefreshIfDirty() {
 			if (dirty) {
-				UpdateHeight(lastText);
 				dirty = false;
+				UpdateHeight(lastText);
 			}
 		}
 
