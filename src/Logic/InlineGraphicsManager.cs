@@ -266,10 +266,9 @@ namespace CardCreator.Logic
         public bool RenameInlineGraphic(string lastName, string newName)
         {
             bool hasRenamed = false;
-            if (graphics.TryGetValue(lastName, out InlineGraphic graphic))
+            // A name that another graphic already has is refused, and nothing changes.
+            if (graphics.TryGetValue(lastName, out InlineGraphic graphic) && !graphics.ContainsKey(newName))
             {
-                // Renaming onto a name that already exists throws at Add, after the old key has
-                // already been removed.
                 graphic.Name = newName;
                 graphics.Remove(lastName);
                 graphics.Add(newName, graphic);
