@@ -450,13 +450,16 @@ namespace CardCreator.Logic
             // CreateDirectory also makes the missing parent folders. The data folder is what
             // BackupSave zips, and its parent is what SaveProject receives.
             var saveDirectory = Directory.CreateDirectory(CurrentSaveFile.Directory.FullName + "/temp/currentbackup/data");
+            bool savePending = SavePending;
 
             try
             {
                 // SaveProject is given the temp folder as its directory, so data goes to
                 // temp/currentbackup/data. CurrentSaveFile and the image paths still point at the
-                // real project file.
+                // real project file. The real data folder is unchanged, so the project stays as
+                // unsaved as it was.
                 SaveProject(saveDirectory.Parent.FullName, CurrentSaveFile.FullName);
+                SetSavePending(savePending);
                 BackupSave(CurrentSaveFile.Directory.FullName, saveDirectory.FullName);
             }
             catch (Exception ex)
