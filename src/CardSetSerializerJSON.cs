@@ -277,9 +277,9 @@ public class CardSetSerializerJSON : MonoBehaviour
 		Guid cardSetId = jsonToken.GetValue(cardSetIdTag, Guid.NewGuid());
 		string name = jsonToken.GetValue(cardSetNameTag, "");
 		Guid blueprintId = jsonToken.GetValue(cardSetBlueprintIdTag, Guid.NewGuid());
-		// If no blueprint has this id, blueprint is null and loading any card will throw when it
-		// reads the blueprint's layers.
+		// A set whose blueprint is not loaded can't be read, and nothing is added to cardSets.
 		CardFormat blueprint = blueprints.Find(b => b.Id == blueprintId);
+		if(blueprint == null) return;
 		List<CardInfo> cards = new List<CardInfo>();
 		// The cards array is turned back into a string and parsed again by DeserializeCards, which
 		// takes JSON text.
