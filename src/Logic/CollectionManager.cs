@@ -468,13 +468,13 @@ namespace CardCreator.Logic
 
         /// <summary>
         /// The layer and panel positions are read from the first card of each set and applied to
-        /// every card. This relies on every card in the set sharing one layer and panel layout, and
-        /// on each set having at least one card.
+        /// every card. This relies on every card in the set sharing one layer and panel layout;
+        /// sets without cards have nothing to update.
         /// </summary>
         private void OnPanelSplitEvent(IEventData eventData)
         {
             var splitEvent = eventData as PanelSplitEvent;
-            var cardSets = cardCollection.CardSetList.FindAll(x => x.BlueprintId == splitEvent.CardFormat.Id);
+            var cardSets = cardCollection.CardSetList.FindAll(x => x.BlueprintId == splitEvent.CardFormat.Id && x.CardList.Count > 0);
             for (int i = 0; i < cardSets.Count; i++)
             {
                 var presentPanelId = splitEvent.SplittedPanel.Id;
@@ -518,7 +518,7 @@ namespace CardCreator.Logic
         private void OnMergePanelsEvent(IEventData eventData)
         {
             var mergeEvent = eventData as PanelMergeEvent;
-            var cardSets = cardCollection.CardSetList.FindAll(x => x.BlueprintId == mergeEvent.CardFormat.Id);
+            var cardSets = cardCollection.CardSetList.FindAll(x => x.BlueprintId == mergeEvent.CardFormat.Id && x.CardList.Count > 0);
             for (int i = 0; i < cardSets.Count; i++)
             {
                 var presentPanelId = mergeEvent.RemovedPanels[0].Id;
