@@ -139,6 +139,9 @@ namespace CardCreator.Logic {
 
 					if (panel != null) {
 						sb.Append(SerializeCsvField(ExcelCSVUtil.GetPanelData(panel.PanelContent)));
+					} else {
+						// An empty field keeps the later values under their headers.
+						sb.Append(SerializeCsvField(""));
 					}
 				}
 				sb.AppendLine();
@@ -259,9 +262,9 @@ namespace CardCreator.Logic {
 		 * Serializes the provided data according to CSV standards.
 		 */
 		private static string SerializeCsvField(string data) {
-			// Quotes are added only for commas or newlines. Inner quotes are doubled, so a,"b"
+			// Quotes are added for commas, newlines or quotes. Inner quotes are doubled, so a,"b"
 			// becomes "a,""b""".
-			bool requiresQuotes = data.Contains(",") || data.Contains("\n");
+			bool requiresQuotes = data.Contains(",") || data.Contains("\n") || data.Contains("\"");
 			// Carriage returns (\r) mess up CSV files so we remove them here.
 			data = data.Replace("\r", "");
 			return (requiresQuotes ? "\"" + data.Replace("\"", "\"\"") + "\"" : data) + ",";

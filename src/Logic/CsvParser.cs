@@ -6,7 +6,7 @@ namespace CardCreator.Logic {
 	/**
 	 * Reads CSV rows from a text reader. A quoted field may hold separators and new lines, and a
 	 * doubled quote inside it stands for one quote; a quote inside an unquoted field is kept as
-	 * it is, as the CSV export writes it. Rows end at "\n" or "\r\n".
+	 * it is. Rows end at "\n" or "\r\n".
 	 */
 	public class CsvParser {
 		private readonly TextReader reader;
