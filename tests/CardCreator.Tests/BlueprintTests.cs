@@ -235,7 +235,8 @@ namespace CardCreator.Tests
         /// anchors is refused; split spacing is limited to 0..0.1; a side keeps its last layer;
         /// a split gives each card's new half that card's content; undoing a merge brings back both
         /// panels with each card's content; undoing splits gives back the whole panel and redoing
-        /// them recreates the panels under the same ids.
+        /// them recreates the panels under the same ids. A split across a panel's direction, at its
+        /// edge or later at a point of its split children, cuts the child the point lies in.
         /// </summary>
         [Fact]
         public void SplitMergeAndResizeLimits()
@@ -281,6 +282,13 @@ namespace CardCreator.Tests
             History.Redo();
             History.Redo();
             Assert.Equal(new[] { p.Id, q.Id, r.Id }, layer.RootPanels.Select(x => x.Id));
+
+            FormatPanel t = layer.RootPanels[2];
+            Formats.SplitPanel(t.Id, SplitMode.Horizontal, 0f);
+            Formats.SplitPanel(t.Id, SplitMode.Horizontal, 0.5f);
+            Formats.SplitPanel(t.Id, SplitMode.Horizontal, 0.75f);
+            Assert.Equal(new[] { 0f, 0.5f, 0.75f, 1f }, t.Children.Select(x => x.AnchorMax.y));
+            Assert.Equal(4, FirstCard.FrontLayers[0].Panels.Count(x => t.FindPanelInChildren(x.FormatPanelId) != null));
         }
     }
 }

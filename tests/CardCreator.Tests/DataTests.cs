@@ -137,7 +137,7 @@ namespace CardCreator.Tests
         /// <summary>Job 19: an inline graphic added, edited, renamed, tinted and removed as the
         /// collection data dialog does; its image loaded through TextureManager (a TinyBrowser
         /// coroutine) and shrunk, kept in variables.json with the image copied into the project;
-        /// undoing an edit brings back the image path.</summary>
+        /// undoing an edit brings back the image path; a rename onto a name in use is refused.</summary>
         [Fact]
         public void InlineGraphicsAddEditRenameTintRemove()
         {
@@ -180,10 +180,15 @@ namespace CardCreator.Tests
             history.EnqueueAction(CommandCatalog.EditInlineGraphic("crest", uri, texture, Green, Vector2.one, Vector2.zero));
             history.Undo();
             Assert.Equal(savedUri, graphics.Get("crest").TextureUri);
+
+            history.EnqueueAction(CommandCatalog.AddInlineGraphic("gem", uri, texture, Color.white, Vector2.one, Vector2.zero));
+            history.EnqueueAction(CommandCatalog.RenameInlineGraphic("gem", "crest"));
+            history.Undo();
+            Assert.Equal((Green, Color.white), (graphics.Get("crest").Tint, graphics.Get("gem").Tint));
         }
 
         /// <summary>Job 20: a card set exported to output/&lt;ts&gt;/csv/&lt;project&gt; - &lt;set&gt;.csv,
-        /// named panels as columns after the amount, fields with separators or new lines quoted.</summary>
+        /// named panels as columns after the amount, fields with separators, new lines or quotes quoted.</summary>
         [Fact]
         public void CsvExportWritesTheSetFile()
         {
@@ -191,13 +196,14 @@ namespace CardCreator.Tests
             Card(deck.set, "Ann", "1", 2, true);
             Card(deck.set, "Bob", "3, \"big\"", 1);
             Card(deck.set, "Cid", "a\nb", 1);
+            Card(deck.set, "Dee", "\"Hi\" all", 1);
             string folder = Save();
 
             CSVManager.ExportCSV(deck.set);
             ProgramFixture.Frames(2);
             string file = Assert.Single(Directory.GetFiles(folder + "/output", "*.csv", SearchOption.AllDirectories));
             Assert.Matches("^" + Regex.Escape(folder) + "/output/[^/]+/csv/Deck - Heroes\\.csv$", file);
-            Assert.Equal("amount,Name,Power,\n2,Ann,1,\n1,Bob,\"3, \"\"big\"\"\",\n1,Cid,\"a\nb\",\n", File.ReadAllText(file));
+            Assert.Equal("amount,Name,Power,\n2,Ann,1,\n1,Bob,\"3, \"\"big\"\"\",\n1,Cid,\"a\nb\",\n1,Dee,\"\"\"Hi\"\" all\",\n", File.ReadAllText(file));
         }
 
         /// <summary>Job 21: a CSV file from the browser read into a set: a row whose main-panel
@@ -439,7 +445,8 @@ namespace CardCreator.Tests
 
         /// <summary>Excel import: a sheet whose blueprint is unknown gives a toast and adds
         /// nothing, a sheet name without "@" is ignored, amounts are clamped and one that isn't
-        /// a number keeps the card's.</summary>
+        /// a number keeps the card's. A sheet with no rows adds an empty set, which a later split
+        /// and merge of the blueprint's panels pass over.</summary>
         [Fact]
         public void ExcelImportSkipsUnknownBlueprintsAndClampsAmounts()
         {
@@ -458,14 +465,21 @@ namespace CardCreator.Tests
                     ws.Cell(3, 1).Value = "many";
                     ws.Cell(3, 2).Value = "Ann";
                 }
+                book.AddWorksheet("Hero@Empty").Cell(1, 1).Value = "amount";
                 book.SaveAs(file);
             }
 
             StandaloneFileBrowser.QueuedPaths.Enqueue(file);
             List<string> log = Logged(() => { ExcelManager.ImportExcel(); ProgramFixture.Frames(1); });
             Assert.Contains("[Toast] There is no blueprint named Ghost", log);
-            Assert.Single(Core.Get<CollectionManager>().CardCollection.CardSetList);
+            Assert.Equal(new[] { "Heroes", "Empty" }, Core.Get<CollectionManager>().CardCollection.CardSetList.Select(s => s.Name));
             Assert.Equal(new[] { ("Ann", 4), ("Bob", 99) }, deck.set.CardList.Select(c => (Text(c, 0), c.Amount)));
+
+            FormatManager formats = Core.Get<FormatManager>();
+            SplitPanelResult split = formats.SplitPanel(Panel(deck.set.CardList[0], 1).FormatPanelId, SplitMode.Vertical, 0.5f);
+            Assert.Equal(3, deck.set.CardList[1].FrontLayers[0].Panels.Count);
+            formats.MergePanels(split.SplittedPanel.Id, split.CreatedPanel.Id);
+            Assert.Equal(2, deck.set.CardList[1].FrontLayers[0].Panels.Count);
         }
 
         /// <summary>A missing panel image gives a toast and a rejected load; a missing icon

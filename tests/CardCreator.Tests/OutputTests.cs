@@ -127,9 +127,9 @@ namespace CardCreator.Tests
         /// export completes; returns the export's folder. The card images come from the scene's
         /// ThumbnailGenerator, which renders them with a camera: here the program's own generator,
         /// kept inactive (no render), queues the requests and the test answers each with an image
-        /// it paints, at the size the generator renders.
+        /// it paints, at the size the generator renders (or as answer does).
         /// </summary>
-        static string ExportAll(Action<OutputScreenView> choose)
+        static string ExportAll(Action<OutputScreenView> choose, Action<Promise<Texture2D>, Texture2D> answer = null, bool completes = true)
         {
             string folder = Path.GetDirectoryName(Save());
             OutputUtils.RequestPrint();
@@ -160,7 +160,7 @@ namespace CardCreator.Tests
                         float scale = (float)type.GetField("maxCardSize").GetValue(request) / Mathf.Max(layout.Width, layout.Height);
                         Texture2D image = new Texture2D(Mathf.CeilToInt(layout.Width * scale), Mathf.CeilToInt(layout.Height * scale));
                         image.SetPixels32(Enumerable.Repeat(Paint(card, (CardSide)type.GetField("side").GetValue(request)), image.width * image.height).ToArray());
-                        ((Promise<Texture2D>)type.GetField("promise").GetValue(request)).Resolve(image);
+                        (answer ?? ((promise, texture) => promise.Resolve(texture)))((Promise<Texture2D>)type.GetField("promise").GetValue(request), image);
                     }
                     ProgramFixture.Frames(1, 0.5f);
                 }
@@ -178,7 +178,7 @@ namespace CardCreator.Tests
                 Object.Destroy(screen.gameObject);
                 ProgramFixture.Frames(1);
             }
-            Assert.True(complete, "the export did not complete");
+            Assert.True(complete == completes, completes ? "the export did not complete" : "the export was not cancelled");
             return Directory.GetDirectories(folder + "/output").Single();
         }
 
@@ -282,6 +282,39 @@ namespace CardCreator.Tests
             AssertColour(Paint(set.CardList[1], CardSide.Front), DataTests.Pixel(sheet, cellWidth * 3 / 2, sheet.height - cellHeight / 2));
             AssertColour(Color.black, DataTests.Pixel(sheet, sheet.width - cellWidth / 2, cellHeight / 2));
             AssertColour(Paint(set.CardList[0], CardSide.Back), DataTests.Pixel(Decode(File.ReadAllBytes(output + "/tts/1b.jpg")), cellWidth / 2, sheet.height - cellHeight / 2));
+        }
+
+        /// <summary>
+        /// A card image that fails ends the images, the PDF and the tabletop sheets with the error
+        /// toast, and the export goes on to its end; closing the dialog while the PDF waits cancels
+        /// the export and puts back the print type the PDF had switched.
+        /// </summary>
+        [Fact]
+        public void FailedCardImagesAndACancelEndTheExport()
+        {
+            NewProjectWithSet(1);
+            List<string> log = Log(() => ExportAll(screen => { }, (promise, texture) => promise.Reject(new Exception("no camera"))));
+            Assert.Equal(6, log.Count(l => l == "[Toast] Export failed: no camera"));
+
+            ExportAll(screen =>
+            {
+                screen.SetPrintFaces(PrintType.Back);
+                screen.SetExportOptions(ExportOptions.PDF);
+            }, (promise, texture) => { }, false);
+            Assert.Equal((false, PrintType.Front), (Export.IsExporting, Export.PrintSettings.PrintType));
+        }
+
+        /// <summary>A border drawn on a page of the program's PDF back end lies inside the page, its margin in millimetres.</summary>
+        [Fact]
+        public void PageBorderLiesInsideThePage()
+        {
+            string path = ProgramFixture.NewFolder("border") + "/border.pdf";
+            IPdfDocument doc = Core.Get<IPdfFactory>().Create("Border", "Test");
+            doc.AddPage(PaperFormat.IsoA4, false).DrawBorder(10);
+            doc.SavePDF(path);
+            PdfPage page = PdfReader.Open(path, PdfDocumentOpenMode.Import).Pages[0];
+            string content = Encoding.ASCII.GetString(page.Contents.CreateSingleContent().Stream.UnfilteredValue);
+            Assert.Contains("28 28 536 785 re", content);
         }
 
         /// <summary>

@@ -187,7 +187,8 @@ namespace CardCreator.Tests
             Assert.Contains("Bob", File.ReadAllText(folder + "/data/cardsets/" + set.Id + ".json"));
         }
 
-        /// <summary>Job 4: a saved project opens with its blueprints, card sets, variables and export settings.</summary>
+        /// <summary>Job 4: a saved project opens with its blueprints, card sets, variables and export settings;
+        /// a card set whose blueprint is gone is left out.</summary>
         [Fact]
         public void OpenRestoresSavedProject()
         {
@@ -204,6 +205,8 @@ namespace CardCreator.Tests
             Save(folder);
             Guid id = PM.Id, formatId = PM.Formats[0].Id;
             string path = PM.CurrentSaveFile.FullName;
+            string setFile = File.ReadAllText(folder + "/data/cardsets/" + set.Id + ".json");
+            File.WriteAllText(folder + "/data/cardsets/stray.json", setFile.Replace(set.Id.ToString(), Guid.NewGuid().ToString()).Replace(formatId.ToString(), Guid.NewGuid().ToString()));
             PM.NewProject(ScriptLocalization.Common.Unnamed);
 
             OpenFromAppBar(path);
@@ -401,6 +404,11 @@ namespace CardCreator.Tests
             ProgramFixture.Frames(1);
             Assert.False(backups.IsBackupActive);
             Assert.Contains("Alice", File.ReadAllText(folder + "/data/cardsets/" + set.Id + ".json"));
+
+            // A backup of the memory leaves the project unsaved.
+            SetText(Collection.CardCollection.CardSetList[0], "Dan");
+            PM.SaveCurrentMemoryBackup();
+            Assert.True(PM.SavePending);
         }
 
         /// <summary>Job 9: quitting with nothing unsaved saves the recent list and copies the log into the project.</summary>
